@@ -477,7 +477,7 @@ public class GalaxyBodyBase : UnityPoolObject
             if (!_stars[i].gameObject.activeSelf)
                 return _stars[i];
 
-        Star star = ResourcesHolder.GetGameItem<Star>("Star", transform).Init(this);
+        Star star = ResourcesHolder.GetGameItem<Star>("Star", transform).Init(this, 0, false);
         _stars.Add(star);
         return star;
     }

@@ -175,7 +175,7 @@ public class GameSceneCamera : MonoBehaviour {
         }
     }
 
-    public void FocusOn(Transform target, bool follow, int zoom, Action onComplete) {
+    public void FocusOn(Transform target, bool follow, int zoom, Action onComplete = null) {
         // Blocks a second zoom until FocusOff runs.
         if(_zoom) {
             return;

@@ -1,3 +1,4 @@
+using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -64,11 +64,11 @@ public class ViewSettingsWindow : WindowViewBase {
     }
 
     /// <summary>
-    /// Null product means no purchase was completed, so nothing changes.
+    /// None means no purchase was completed, so nothing changes.
     /// </summary>
     private void OnCompletePayment(eStoreProducts product) {
 
-        if(product == eStoreProducts.Null) return;
+        if(product == eStoreProducts.None) return;
 
         if(product == eStoreProducts.RemoveAds) {
             PlayerProfile.RemoveAds = true;
