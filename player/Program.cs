@@ -225,6 +225,8 @@ namespace Player
             if (tg) o.WriteLine($"{ind}toggle {n} {(tg.isOn ? "on" : "off")}" + (tg.interactable ? "" : " (disabled)"));
             var tx = go.GetComponent<Text>();
             if (tx && tx.enabled && !string.IsNullOrEmpty(tx.text) && !f) o.WriteLine($"{ind}text {n} {Q(tx.text)}");
+            var im = n == "background" ? go.GetComponent<Image>() : null; // a row's or day's background marks the own row / today
+            if (im && im.sprite) o.WriteLine($"{ind}image {n} {Q(im.sprite.name)}");
             for (int i = 0; i < t.childCount; i++) Ui(o, w, t.GetChild(i), ind);
         }
 
