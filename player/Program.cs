@@ -14,7 +14,7 @@ namespace Player
     public static class Program
     {
         public const string Usage =
-            "commands: screen | wait SECONDS | tap | key KEYCODE | click NAME | toggle NAME on|off | type NAME TEXT | swipe left|right | extras | quit";
+            "commands: screen | wait SECONDS | tap | key KEYCODE | click NAME | toggle NAME on|off | type NAME TEXT | swipe left|right | open WINDOW | extras | quit";
 
         /// <summary>dotnet run --project player -- [--data DIR] [--server URL] [extras]; commands on stdin until quit or EOF.</summary>
         public static int Main(string[] args)
@@ -69,6 +69,9 @@ namespace Player
                     case "type": Type(raw.Substring(parts[0].Length).TrimStart()); break;
                     case "swipe": Swipe(arg); break;
                     case "extras": Scene.Extras(o); break;
+                    case "open": // a window nothing in the scripts opens (EnableNotifications), through the game's own queue
+                        if (!Enum.TryParse<eWindowName>(arg, true, out var wn) || wn == eWindowName.None) { o.WriteLine("unknown window " + arg); break; }
+                        UIController.OpenWindow(wn); Host.Frame(); break;
                     case "help": o.WriteLine(Program.Usage); break;
                     default: o.WriteLine("unknown command; " + Program.Usage); break;
                 }
@@ -204,12 +207,26 @@ namespace Player
             var gm = DefaultObject<IGameManager>.Value;
             o.WriteLine($"-- time {Time.unscaledTime:0.##}s (game {Time.time:0.##}s) timeScale {Time.timeScale:0.##} " +
                         (gm == null ? "" : gm.IsInMenu() ? "in menu" : $"in game, planets passed {gm.PlanetPassedCount()}"));
+            Audio(o);
             foreach (var w in OpenWindows())
             {
                 o.WriteLine($"window {w.GetType().Name}");
                 Ui(o, w, w.transform, "  ");
             }
             World(o);
+        }
+
+        /// <summary>What is heard: the music (clip, playing or not, volume, muted) and the sounds playing now.</summary>
+        static void Audio(TextWriter o)
+        {
+            foreach (var r in Host.Roots)
+            {
+                var m = r.GetComponent<Music>();
+                var a = m ? Scene.Get<AudioSource>(m, "_audio") : null;
+                if (a) o.WriteLine($"music {(a.clip ? a.clip.name : "none")} {(a.isPlaying ? "playing" : "stopped")} volume {a.volume:0.##}" + (a.mute ? " (muted)" : ""));
+                var played = r.GetComponent<Sounds>() ? r.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name + (s.mute ? " (muted)" : "")).ToList() : null;
+                if (played?.Count > 0) o.WriteLine("sounds " + string.Join(", ", played));
+            }
         }
 
         static void Ui(TextWriter o, WindowViewBase w, Transform t, string ind)

@@ -46,7 +46,7 @@ namespace DG.Tweening
             }
             if (!started) Start();
             elapsed += dt;
-            if (elapsed >= duration) Complete();
+            if (elapsed >= duration - 1e-5f) Complete(); // frame times summed in float fall short of a whole second, as WaitForSeconds allows
             else { float t = elapsed / duration; _apply(t * (2f - t)); }
         }
 
