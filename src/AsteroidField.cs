@@ -35,7 +35,10 @@ public class AsteroidField : MonoBehaviour
     /// </summary>
     public static void Enable(Vector2 carPos, Vector2 carDir)
     {
-        _asteroidField.Replace(carPos, carDir);
+        // Placed once while shown, so a ship the follow camera never brings back on screen still
+        // reaches it.
+        if (!_asteroidField.gameObject.activeSelf)
+            _asteroidField.Replace(carPos, carDir);
     }
 
     private void Awake()
@@ -45,7 +48,7 @@ public class AsteroidField : MonoBehaviour
     }
 
     /// <summary>
-    /// Fires Reshaffle every time the field is shown, including each Enable call.
+    /// Fires Reshaffle every time the field is shown, including each Enable call that shows it.
     /// </summary>
     private void OnEnable()
     {

@@ -283,6 +283,11 @@ public class ViewLoseWindow : WindowViewBase
 	private void TryAgainPressed()
 	{
 		AudioController.PlaySound(_clickClip, 0.05f);
-		DefaultObject<IGameManager>.Value.GameBegin();
+		// GameBegin is only a transition from a closed game, so the run is closed first and the
+		// new one begins once the close has finished.
+		System.Action begin = null;
+		begin = () => { DefaultObject<IGameManager>.Value.OnGameClose -= begin; DefaultObject<IGameManager>.Value.GameBegin(); };
+		DefaultObject<IGameManager>.Value.OnGameClose += begin;
+		DefaultObject<IGameManager>.Value.GameClose();
 	}
 }
