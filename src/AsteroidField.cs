@@ -35,10 +35,7 @@ public class AsteroidField : MonoBehaviour
     /// </summary>
     public static void Enable(Vector2 carPos, Vector2 carDir)
     {
-        // Placed once while shown, so a ship the follow camera never brings back on screen still
-        // reaches it.
-        if (!_asteroidField.gameObject.activeSelf)
-            _asteroidField.Replace(carPos, carDir);
+        _asteroidField.Replace(carPos, carDir);
     }
 
     private void Awake()
@@ -48,7 +45,7 @@ public class AsteroidField : MonoBehaviour
     }
 
     /// <summary>
-    /// Fires Reshaffle every time the field is shown, including each Enable call that shows it.
+    /// Fires Reshaffle every time the field is shown, including each Enable call.
     /// </summary>
     private void OnEnable()
     {

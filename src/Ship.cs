@@ -195,9 +195,12 @@ public class Ship : MonoBehaviour
 
     // Viewport coordinates run 0 to 1 on screen, so any value outside that range means the ship
     // has left the camera view.
-    if ((_gameCameraViewport.x < 0 || _gameCameraViewport.x > 1)
-    || (_gameCameraViewport.y < 0 || _gameCameraViewport.y > 1))
+    // Handled once a flight: a field placed again every step would stay ahead of a ship that the
+    // follow camera never brings back on screen.
+    if (!_isOutOfScreen && ((_gameCameraViewport.x < 0 || _gameCameraViewport.x > 1)
+    || (_gameCameraViewport.y < 0 || _gameCameraViewport.y > 1)))
     {
+      _isOutOfScreen = true;
       // During a galaxy transition leaving the screen ends the game at once; otherwise the ship
       // burns out slowly while the camera follows it into an asteroid field.
       if (GalaxyController.IsTransition) 
@@ -353,6 +356,7 @@ public class Ship : MonoBehaviour
     // while the joint is still set and the current body still known, because it excludes that body
     // from the candidates.
     ShipState = eShipState.OutOrbit;
+    _isOutOfScreen = false;
     CheckForShipHelp();
     _distJoint.enabled = false;
 
@@ -475,6 +479,7 @@ public class Ship : MonoBehaviour
   }
 
   Vector3 _gameCameraViewport;
+  bool _isOutOfScreen;
 
   private void SetGameEnd()
   {
