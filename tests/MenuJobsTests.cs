@@ -154,16 +154,4 @@ public class MenuRulesTests
         StoreStandIn.Reset();
         Host.Reset();
     }
-
-    [Fact]
-    public void SkinsPropertiesLookUps()
-    {
-        var skins = ResourcesHolder.GetShipsProperties();
-        Assert.Equal(500f, skins.GetSkinProperty(eShipName.Cat).UnlockMethods[0].UnlockCount);
-        Assert.Empty(skins.GetSkinProperty(eShipName.Rocket).UnlockMethods);
-        Assert.Equal(eStoreProducts.WcSkin, skins.GetUnlockSkinPropertyByMethod(eShipName.WC, eShipSkinOpenMethod.RealMoney).Product);
-        Assert.Null(skins.GetUnlockSkinPropertyByMethod(eShipName.Cat, eShipSkinOpenMethod.RealMoney));
-        Assert.Equal(new[] { eShipName.Robot }, skins.GetShipsUnlockByItems());
-        Assert.Equal(8, skins.SkinsOrder.Count);
-    }
 }

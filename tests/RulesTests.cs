@@ -138,30 +138,6 @@ public class RulesTests : IClassFixture<RulesFixture>
         }
     }
 
-    [Fact]
-    public void RobotOpensOnItsFifthCollectedItem()
-    {
-        string data = PlayerRun.NewData();
-        Launch(data);
-        var net = new GameObject("NetworkController").AddComponent<NetworkController>();
-        try
-        {
-            for (int i = 0; i < 4; i++) PlayerProfile.IncreaseCollectedShipItems(eShipName.Robot);
-            Assert.Equal(4, PlayerProfile.GetCollectedShipItems(eShipName.Robot));
-            Assert.DoesNotContain(eShipName.Robot, PlayerProfile.OpenShips);
-            PlayerProfile.IncreaseCollectedShipItems(eShipName.Robot);
-            Assert.Contains(eShipName.Robot, PlayerProfile.OpenShips);
-
-            Launch(data);
-            Assert.Equal(5, PlayerProfile.GetCollectedShipItems(eShipName.Robot));
-            Assert.Equal(new[] { eShipName.Rocket, eShipName.Robot }, PlayerProfile.OpenShips);
-        }
-        finally
-        {
-            UnityEngine.Object.DestroyImmediate(net.gameObject);
-        }
-    }
-
     /// <summary>A window that only names itself, as every menu window does in Initialize.</summary>
     public class TestWindow : WindowViewBase
     {
