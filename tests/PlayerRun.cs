@@ -49,3 +49,49 @@ public static class PlayerRun
         return i < 0 ? "" : output.Substring(i);
     }
 }
+
+/// <summary>
+/// The player kept running for a person who looks before each move: Send types one command and
+/// returns what it printed (read up to the echo of a numbered comment line typed after it).
+/// </summary>
+public sealed class PlayerSession : IDisposable
+{
+    Process _p;
+    int _n;
+
+    public static PlayerSession Start(string data, string server = PlayerRun.Offline)
+    {
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--data", data, "--server", server })
+        {
+            info.ArgumentList.Add(a);
+        }
+        var s = new PlayerSession { _p = Process.Start(info) };
+        s._p.ErrorDataReceived += (o, e) => { };
+        s._p.BeginErrorReadLine();
+        return s;
+    }
+
+    public string Send(string command)
+    {
+        string mark = "# mark " + ++_n, line;
+        _p.StandardInput.Write(command + "\n" + mark + "\n");
+        _p.StandardInput.Flush();
+        var output = new System.Text.StringBuilder();
+        while ((line = _p.StandardOutput.ReadLine()) != null && line != "> " + mark)
+        {
+            output.AppendLine(line);
+        }
+        return output.ToString();
+    }
+
+    public void Dispose()
+    {
+        _p.StandardInput.Close();
+        if (!_p.WaitForExit(10000))
+        {
+            _p.Kill();
+        }
+        _p.Dispose();
+    }
+}
