@@ -5,9 +5,9 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Galaxies and pickups far into a run, played by aiming: every physics step the test looks at the
-/// screen and taps once the ship's velocity line, held by gravity, passes close to the centre of
-/// the nearest body not yet passed. A loss is continued by stars (a million seeded).
+/// Galaxies far into a run, played by aiming: every physics step the test looks at the screen and
+/// taps once the ship's velocity line, held by gravity, passes close to the centre of the nearest
+/// body not yet passed and shown on screen. A loss is continued by stars (a million seeded).
 /// </summary>
 public class GalaxyJobsTests
 {
