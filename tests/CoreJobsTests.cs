@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -9,16 +8,8 @@ public class CoreJobsTests
     const string LoseRun = "click playBtn; wait 1.2; tap; wait 6";
 
     /// <summary>A player past the agreement and the tutorial: 7 stars, best score 3, the Cat skin open and chosen.</summary>
-    static string Seeded()
-    {
-        string data = PlayerRun.NewData();
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"),
-            "{\"ints\":{\"ApplyAgreement\":1,\"ShownAgreement\":1,\"FirstPlayed\":1,\"TutorialPassed\":1,\"TotalMoney\":7,\"BestScore\":3,\"ShipName\":1}," +
-            "\"floats\":{},\"strings\":{\"OpenShips\":\"{\\\"OpenShips\\\":[0,1]}\"}}");
-        return data;
-    }
-
-    static string Prefs(string data) => File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"));
+    static string Seeded() => PlayerRun.Seed(("ApplyAgreement", 1), ("ShownAgreement", 1), ("FirstPlayed", 1), ("TutorialPassed", 1),
+        ("TotalMoney", 7), ("BestScore", 3), ("ShipName", 1), ("OpenShips", "{\"OpenShips\":[0,1]}"));
 
     /// <summary>The printout of each `screen` command, in order.</summary>
     static string[] Screens(string output) => output.Split("> screen").Skip(1).ToArray();
@@ -47,8 +38,8 @@ public class CoreJobsTests
         Assert.Contains("button confirmBtn (disabled)", s[0]);
         Assert.Contains("in game", s[1]);
         Assert.DoesNotContain("ViewAgreementWindow", s[1]);
-        Assert.Contains("\"ApplyAgreement\": 0", Prefs(data));
-        Assert.Contains("\"ShownAgreement\": 1", Prefs(data));
+        Assert.Contains("\"ApplyAgreement\":0", PlayerRun.Prefs(data));
+        Assert.Contains("\"ShownAgreement\":1", PlayerRun.Prefs(data));
     }
 
     [Fact]
@@ -84,7 +75,7 @@ public class CoreJobsTests
         Assert.Contains("button continueBtn (disabled)", s[0]);
         Assert.Contains("in menu", s[1]);
         Assert.Contains("text bestScoreText \"30\"", s[1]);
-        Assert.Contains("\"BestScore\": 3", Prefs(data));
+        Assert.Contains("\"BestScore\":3", PlayerRun.Prefs(data));
     }
 
     [Fact]
@@ -111,7 +102,7 @@ public class CoreJobsTests
         Assert.Contains("hint Tutorial_1", s[1]);
         Assert.Contains("timeScale 1 in game, planets passed 2", s[2]);
         Assert.Contains("text scoreText \"20\"", s[2]);
-        Assert.Contains("\"TutorialPassed\": 1", Prefs(data));
+        Assert.Contains("\"TutorialPassed\":1", PlayerRun.Prefs(data));
 
         string again = PlayerRun.LastScreen(PlayerRun.Run(data, "click playBtn; wait 8; screen"));
         Assert.Contains("timeScale 1 in game", again);

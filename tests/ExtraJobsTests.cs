@@ -6,14 +6,9 @@ using Xunit;
 /// <summary>DESIGN jobs 17 (planets window), 22 (statistics), 23 (music and sounds), 24 (enable notifications), 25 (extras).</summary>
 public class ExtraJobsTests
 {
-    /// <summary>A data folder of a player who accepted the agreement and played before, plus the given ints.</summary>
-    static string Returning(string ints = "")
-    {
-        string data = PlayerRun.NewData();
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"),
-            "{\"ints\":{\"ApplyAgreement\":1,\"ShownAgreement\":1,\"FirstPlayed\":1,\"TutorialPassed\":1" + ints + "},\"floats\":{},\"strings\":{}}");
-        return data;
-    }
+    /// <summary>A data folder of a player who accepted the agreement and played before, plus these PlayerPrefs.</summary>
+    static string Returning(params (string, object)[] more) =>
+        PlayerRun.Seed(new (string, object)[] { ("ApplyAgreement", 1), ("ShownAgreement", 1), ("FirstPlayed", 1), ("TutorialPassed", 1) }.Concat(more).ToArray());
 
     static string[] Screens(string output) =>
         output.Split("> screen").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
@@ -23,7 +18,7 @@ public class ExtraJobsTests
     [Fact]
     public void PlanetsWindowShowsAPagePerGalaxyWithUnpassedPlanetsCapped()
     {
-        var s = Screens(PlayerRun.Run(Returning(",\"PassedPlanetsCount\":12"),
+        var s = Screens(PlayerRun.Run(Returning(("PassedPlanetsCount", 12)),
             "click planetsBtn; screen; swipe left; wait 1; screen; swipe right; wait 1; screen; click backBtn; screen"));
         Assert.Contains("window ViewPlanetsWindow", s[0]);
         Assert.DoesNotContain("window ViewMainMenuWindow", s[0]);
@@ -45,7 +40,7 @@ public class ExtraJobsTests
         server.Start(0);
         try
         {
-            PlayerRun.Run(Returning(",\"TotalStartLevelCount\":4"), "click playBtn; wait 2", server.Url);
+            PlayerRun.Run(Returning(("TotalStartLevelCount", 4)), "click playBtn; wait 2", server.Url);
             var stats = server.Statistics;
             Assert.Contains(stats, l => l.StartsWith("stat event ") && l.EndsWith(" event=user_gameplays_total value=5"));
             Assert.Contains(stats, l => l.Contains(" event=user_gameplays_5 "));

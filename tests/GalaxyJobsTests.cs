@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -17,9 +16,7 @@ public class GalaxyJobsTests
 
     static PlayerSession Start(out string data)
     {
-        data = PlayerRun.NewData();
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"ints\":{\"ShownAgreement\":1,\"ApplyAgreement\":1," +
-            "\"FirstPlayed\":1,\"TutorialPassed\":1,\"TotalMoney\":1000000},\"floats\":{},\"strings\":{}}");
+        data = PlayerRun.Seed(("ShownAgreement", 1), ("ApplyAgreement", 1), ("FirstPlayed", 1), ("TutorialPassed", 1), ("TotalMoney", 1000000));
         var p = PlayerSession.Start(data);
         p.Send("click playBtn\nwait 1.5");
         return p;
@@ -106,6 +103,6 @@ public class GalaxyJobsTests
         string data, s = Played(x => x.Split('\n').Any(l => l.StartsWith("planet #10 ") && l.Contains("(ship's)")), out data);
 
         Assert.Contains("planets passed 20", s);
-        Assert.Contains("\"PassedGalaxiesCount\":1", File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")).Replace(" ", ""));
+        Assert.Contains("\"PassedGalaxiesCount\":1", PlayerRun.Prefs(data));
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Stores;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -10,15 +11,8 @@ using Xunit;
 public class MenuJobsTests
 {
     /// <summary>A data folder past the first launch (agreement shown, tutorial passed unless said).</summary>
-    static string Data(string ints)
-    {
-        string dir = PlayerRun.NewData();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"),
-            "{\"ints\":{\"ShownAgreement\":1,\"FirstPlayed\":1," + ints + "},\"floats\":{},\"strings\":{}}");
-        return dir;
-    }
-
-    static string Prefs(string dir) => File.ReadAllText(Path.Combine(dir, "PlayerPrefs.json"));
+    static string Data(params (string, object)[] more) =>
+        PlayerRun.Seed(new (string, object)[] { ("ShownAgreement", 1), ("FirstPlayed", 1) }.Concat(more).ToArray());
 
     /// <summary>The printout of the n-th `screen` command.</summary>
     static string Screen(string output, int n) => output.Split("> screen")[n];
@@ -26,7 +20,7 @@ public class MenuJobsTests
     [Fact]
     public void SkinsBrowseAndUnlockByStars()
     {
-        string data = Data("\"TutorialPassed\":1,\"TotalMoney\":600");
+        string data = Data(("TutorialPassed", 1), ("TotalMoney", 600));
         string run = PlayerRun.Run(data, "click nextSkinBtn; wait 1; screen; swipe left; wait 1; screen; swipe right; wait 1;" +
                                          "click UnlockByStars; wait 1; screen; click playBtn; wait 2; screen");
         string cat = Screen(run, 1), alien = Screen(run, 2), bought = Screen(run, 3);
@@ -46,7 +40,7 @@ public class MenuJobsTests
     [Fact]
     public void StoreAnswersUnpaidAndNothingUnlocks()
     {
-        string data = Data("\"TutorialPassed\":1");
+        string data = Data(("TutorialPassed", 1));
         string run = PlayerRun.Run(data, "click nextSkinBtn; wait 1; click nextSkinBtn; wait 1; click nextSkinBtn; wait 1;" +
                                          "click nextSkinBtn; wait 1; click nextSkinBtn; wait 1; click UnlockByPurchase; wait 1; screen;" +
                                          "click settingsBtn; wait 1; click removeAdsBtn; wait 1; screen");
@@ -55,14 +49,14 @@ public class MenuJobsTests
         Assert.Contains("button UnlockByPurchase", guitar);
         Assert.DoesNotContain("playBtn", guitar);
         Assert.Contains("button removeAdsBtn", Screen(run, 2));
-        Assert.DoesNotContain("RemoveAds", Prefs(data));
-        Assert.DoesNotContain("OpenShips", Prefs(data));
+        Assert.DoesNotContain("RemoveAds", PlayerRun.Prefs(data));
+        Assert.DoesNotContain("OpenShips", PlayerRun.Prefs(data));
     }
 
     [Fact]
     public void SettingsKeepTogglesOpenNameAndClearProgress()
     {
-        string data = Data("\"TutorialPassed\":1,\"TotalMoney\":600");
+        string data = Data(("TutorialPassed", 1), ("TotalMoney", 600));
         string first = PlayerRun.Run(data, "click settingsBtn; wait 1; toggle soundTgl off; toggle musicTgl off; click backBtn; wait 1; screen");
         Assert.Contains("window ViewMainMenuWindow", Screen(first, 1));
         Assert.DoesNotContain("ViewSettingsWindow", Screen(first, 1));
@@ -78,14 +72,11 @@ public class MenuJobsTests
     [Fact]
     public void FirstUserNameSendsBestScoreAndOpensLeaderboard()
     {
-        // Parallel PlayerRuns block pool threads; the in-process server answers on pool threads
-        // within the game's 5 s request timeout.
-        System.Threading.ThreadPool.SetMinThreads(16, 16);
         var server = new GameServer.Server(PlayerRun.NewData(), TextWriter.Null);
         server.Start(0);
         try
         {
-            string data = Data("\"TutorialPassed\":1,\"BestScore\":7");
+            string data = Data(("TutorialPassed", 1), ("BestScore", 7));
             string run = PlayerRun.Run(data, "click settingsBtn; wait 1; click changeNameBtn; wait 1; screen;" +
                                              "type playerNameInput   Ann    Lee; click savePlayerNameBtn; wait 2; click collectBtn; wait 2; screen", server.Url);
             Assert.Contains("button savePlayerNameBtn (disabled)", Screen(run, 1));
@@ -105,7 +96,7 @@ public class MenuJobsTests
     {
         // Offline, the No Internet For Collect Bonus window is closed first (the prompt would queue behind it).
         // The tutorial game aims both flights; the ship then stays in orbit until it decays into the planet.
-        string data = Data("\"BestScore\":1");
+        string data = Data(("BestScore", 1));
         string run = PlayerRun.Run(data, "click okBtn; click playBtn; wait 8; tap; wait 8; tap; wait 60; screen; click saveBtn; wait 1; screen");
         string prompt = Screen(run, 1);
         Assert.Contains("window ViewSaveProgressWindow", prompt);
@@ -149,7 +140,7 @@ public class MenuRulesTests
         StoreStandIn.PayNextPurchase();
         Assert.True(guitar.GetComponentInChildren<Button>().Press());
         Assert.Contains(eShipName.Guitar, PlayerProfile.OpenShips);
-        Assert.Contains("\"OpenShips\"", File.ReadAllText(Path.Combine(Host.DataFolder, "PlayerPrefs.json")));
+        Assert.Contains("\"OpenShips\"", PlayerRun.Prefs(Host.DataFolder));
         Assert.False(PlayerProfile.RemoveAds);
         StoreStandIn.Reset();
         Host.Reset();

@@ -12,17 +12,10 @@ public class OnlineJobsTests
     static string Day(double days) => DateTime.UtcNow.AddDays(days).ToBinary().ToString();
 
     /// <summary>A data folder of a player past the first game, with the given PlayerPrefs on top.</summary>
-    static string Seed(params (string key, object value)[] prefs)
-    {
-        string data = PlayerRun.NewData();
-        var ints = new System.Collections.Generic.Dictionary<string, object> { ["FirstPlayed"] = 1, ["ShownAgreement"] = 1, ["TutorialPassed"] = 1 };
-        var strings = new System.Collections.Generic.Dictionary<string, object>();
-        foreach (var (k, v) in prefs) (v is int ? ints : strings)[k] = v;
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), JsonSerializer.Serialize(new { ints, floats = new { }, strings }));
-        return data;
-    }
+    static string Seed(params (string, object)[] prefs) =>
+        PlayerRun.Seed(new (string, object)[] { ("FirstPlayed", 1), ("ShownAgreement", 1), ("TutorialPassed", 1) }.Concat(prefs).ToArray());
 
-    static JsonElement Prefs(string data) => JsonDocument.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"))).RootElement;
+    static JsonElement Prefs(string data) => JsonDocument.Parse(PlayerRun.Prefs(data)).RootElement;
     static int Int(string data, string key) => Prefs(data).GetProperty("ints").GetProperty(key).GetInt32();
     static DateTime Time(string data, string key) => DateTime.FromBinary(long.Parse(Prefs(data).GetProperty("strings").GetProperty(key).GetString()));
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -11,18 +10,11 @@ using Xunit;
 /// </summary>
 public class PlayJobsTests
 {
-    const string Agreed = "\"ShownAgreement\":1,\"ApplyAgreement\":1";
     const string TutorialGame = "click playBtn; wait 8; tap; wait 8; screen; tap; wait 4; screen";
 
-    static string Seeded(string ints, string strings = "")
-    {
-        string data = PlayerRun.NewData();
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"),
-            "{\"ints\":{" + Agreed + ints + "},\"floats\":{},\"strings\":{" + strings + "}}");
-        return data;
-    }
-
-    static string Prefs(string data) => File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")).Replace(" ", "");
+    /// <summary>A data folder past the agreement, with these PlayerPrefs too.</summary>
+    static string Seeded(params (string, object)[] more) =>
+        PlayerRun.Seed(new (string, object)[] { ("ShownAgreement", 1), ("ApplyAgreement", 1) }.Concat(more).ToArray());
 
     /// <summary>The printouts of every `screen` command, in order.</summary>
     static string[] Screens(string output) => output.Split("> screen").Skip(1).ToArray();
@@ -32,14 +24,14 @@ public class PlayJobsTests
     {
         // Four of the Robot's five parts are collected already; the planet after the tutorial's
         // second jump drops stars and one part, and that jump crosses the energy.
-        string data = Seeded("", "\"CollectedShipItems\":\"{\\\"ShipItems\\\":[{\\\"Ship\\\":3,\\\"Count\\\":4}]}\"");
+        string data = Seeded(("CollectedShipItems", "{\"ShipItems\":[{\"Ship\":3,\"Count\":4}]}"));
         var s = Screens(PlayerRun.Run(data, TutorialGame));
 
         Assert.Contains("fuel 5/6", s[0]);
         Assert.Contains("planets passed 2", s[1]);
         Assert.Contains("fuel 6/6", s[1]);
         Assert.Contains("text shipItemsCountText \"5/5\"", s[1]);
-        string prefs = Prefs(data);
+        string prefs = PlayerRun.Prefs(data);
         Assert.Contains("\\\"OpenShips\\\":[0,3]", prefs);
         int money = int.Parse(prefs.Split("\"TotalMoney\":")[1].Split(',', '}')[0]);
         Assert.InRange(money, 4, 6); // 5 to 7 stars, one of them replaced by the part
@@ -49,7 +41,7 @@ public class PlayJobsTests
     [Fact]
     public void ContinueByStarsDoublesThePriceThenByAnAdOnce()
     {
-        string data = Seeded(",\"FirstPlayed\":1,\"TutorialPassed\":1,\"TotalMoney\":700");
+        string data = Seeded(("FirstPlayed", 1), ("TutorialPassed", 1), ("TotalMoney", 700));
         var s = Screens(PlayerRun.Run(data,
             "click playBtn; wait 26; screen; click continueBtn; screen; click continueBtn; wait 1; screen;" +
             "wait 26; screen; click continueBtn; click continueBtn; wait 26; screen;" +
@@ -75,13 +67,13 @@ public class PlayJobsTests
         Assert.Contains("window ViewLoseWindow", s[7]);
         Assert.DoesNotContain("watchAdBtn", s[7]);
         Assert.DoesNotContain("continueBtn", s[7]);
-        Assert.Contains("\"TotalMoney\":100", Prefs(data));
+        Assert.Contains("\"TotalMoney\":100", PlayerRun.Prefs(data));
     }
 
     [Fact]
     public void GalaxyQueuesPlanetsWithFillersAndAFirstPassOpensTheCap()
     {
-        string data = Seeded("");
+        string data = Seeded();
         var s = Screens(PlayerRun.Run(data, TutorialGame));
 
         // Planet #0, a filler asteroid, then planet #1.
@@ -90,7 +82,7 @@ public class PlayJobsTests
         Assert.Contains("planet #1 GalaxyPlanet", s[0]);
         Assert.Contains("planets passed 2", s[1]);
         Assert.Contains("(ship's)", s[1].Split('\n').First(l => l.StartsWith("planet #1 ")));
-        Assert.Contains("\"PassedPlanetsCount\":1", Prefs(data));
-        Assert.DoesNotContain("PassedGalaxiesCount", Prefs(data));
+        Assert.Contains("\"PassedPlanetsCount\":1", PlayerRun.Prefs(data));
+        Assert.DoesNotContain("PassedGalaxiesCount", PlayerRun.Prefs(data));
     }
 }

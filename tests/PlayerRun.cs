@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Threading;
 
 /// <summary>
 /// Runs the player in a process of its own (PlayerProfile and several scripts keep static state),
@@ -12,12 +15,31 @@ public static class PlayerRun
     /// <summary>A port nothing listens on: the game is offline.</summary>
     public const string Offline = "http://127.0.0.1:9";
 
+    /// <summary>Runs block pool threads while an in-process server answers on pool threads within the game's 5 s request timeout.</summary>
+    static PlayerRun() => ThreadPool.SetMinThreads(16, 16);
+
     public static string NewData()
     {
         string dir = Path.Combine(Path.GetTempPath(), "orbit-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         return dir;
     }
+
+    /// <summary>A new data folder with these PlayerPrefs: ints (bools as 1/0), floats and strings.</summary>
+    public static string Seed(params (string key, object value)[] prefs)
+    {
+        var kinds = new[] { "ints", "floats", "strings" }.ToDictionary(k => k, k => new Dictionary<string, object>());
+        foreach (var (k, v) in prefs)
+        {
+            kinds[v is float or double ? "floats" : v is string ? "strings" : "ints"][k] = v is bool b ? (b ? 1 : 0) : v;
+        }
+        string data = NewData();
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), JsonSerializer.Serialize(kinds));
+        return data;
+    }
+
+    /// <summary>The saved PlayerPrefs file without whitespace, e.g. {"ints":{"BestScore":3,...</summary>
+    public static string Prefs(string data) => string.Concat(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")).Where(c => !char.IsWhiteSpace(c)));
 
     public static string Run(string data, string commands, string server = Offline)
     {
@@ -58,6 +80,8 @@ public sealed class PlayerSession : IDisposable
 {
     Process _p;
     int _n;
+
+    static PlayerSession() => ThreadPool.SetMinThreads(16, 16);
 
     public static PlayerSession Start(string data, string server = PlayerRun.Offline)
     {
