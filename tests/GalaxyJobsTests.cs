@@ -45,8 +45,7 @@ public class GalaxyJobsTests
 
     /// <summary>
     /// Plays (aiming, continuing losses) until a screen satisfies done and returns it, or null when
-    /// the ship stays off screen for 5 s: in orbit state it can miss turning tangent and then flies
-    /// on for good, and nothing ends that game (see the report).
+    /// the ship stays off screen for 5 s: a ship that misses turning tangent flies on for good.
     /// </summary>
     static string Play(PlayerSession p, Func<string, bool> done)
     {
@@ -68,8 +67,8 @@ public class GalaxyJobsTests
             }
             else if (s.Contains("window ViewLoseWindow"))
             {
-                // A ship that left the screen and still reached a body leaves the next one far off
-                // (see the report); after four continues the run is begun again.
+                // A ship that left the screen and still reached a body can leave the next body far
+                // off screen; after four continues the run is begun again.
                 p.Send(s.Contains("\"3200\"") ? "click tryAgainBtn\nwait 1.5" : "click continueBtn");
             }
             else
@@ -81,28 +80,33 @@ public class GalaxyJobsTests
         return null;
     }
 
-    /// <summary>Up to three fresh games (each on a new data folder) until one reaches done.</summary>
-    static string Played(Func<string, bool> done, out string data)
-    {
-        for (int attempt = 0; ; attempt++)
-        {
-            using (var p = Start(out data))
-            {
-                string s = Play(p, done);
-                if (s != null || attempt == 2)
-                {
-                    return s;
-                }
-            }
-        }
-    }
-
     [Fact]
     public void AfterTheLastBodyTheNextGalaxyComesAndIsSaved()
     {
-        string data, s = Played(x => x.Split('\n').Any(l => l.StartsWith("planet #10 ") && l.Contains("(ship's)")), out data);
+        string data, s;
+        using (var p = Start(out data))
+        {
+            s = Play(p, x => x.Split('\n').Any(l => l.StartsWith("planet #10 ") && l.Contains("(ship's)")));
+        }
 
+        Assert.NotNull(s);
         Assert.Contains("planets passed 20", s);
         Assert.Contains("\"PassedGalaxiesCount\":1", PlayerRun.Prefs(data));
+    }
+
+    static int Passed(string screen) => int.Parse(Regex.Match(screen, @"planets passed (\d+)").Groups[1].Value);
+
+    [Fact]
+    public void AutopilotFliesItselfAtOnePointThreeForItsPlanets()
+    {
+        string data;
+        using (var p = Start(out data))
+        {
+            string on = Play(p, x => x.Contains("timeScale 1.3 "));
+            Assert.NotNull(on);
+            string off = Play(p, x => !x.Contains("timeScale 1.3 "));
+            Assert.Contains("timeScale 1 ", off);
+            Assert.Equal(Passed(on) + 3, Passed(off)); // Boosters/AutoPilotBooster: 3 planets
+        }
     }
 }

@@ -41,14 +41,20 @@ public static class PlayerRun
     /// <summary>The saved PlayerPrefs file without whitespace, e.g. {"ints":{"BestScore":3,...</summary>
     public static string Prefs(string data) => string.Concat(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")).Where(c => !char.IsWhiteSpace(c)));
 
-    public static string Run(string data, string commands, string server = Offline)
+    /// <summary>The player on its data folder and server, with a fixed random seed so a run repeats.</summary>
+    public static ProcessStartInfo StartInfo(string data, string server)
     {
-        string dll = Path.Combine(AppContext.BaseDirectory, "Player.dll");
         var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        foreach (var a in new[] { dll, "--data", data, "--server", server })
+        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--data", data, "--server", server, "--seed", "1" })
         {
             info.ArgumentList.Add(a);
         }
+        return info;
+    }
+
+    public static string Run(string data, string commands, string server = Offline)
+    {
+        var info = StartInfo(data, server);
         using (var p = Process.Start(info))
         {
             var err = p.StandardError.ReadToEndAsync();
@@ -85,11 +91,7 @@ public sealed class PlayerSession : IDisposable
 
     public static PlayerSession Start(string data, string server = PlayerRun.Offline)
     {
-        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--data", data, "--server", server })
-        {
-            info.ArgumentList.Add(a);
-        }
+        var info = PlayerRun.StartInfo(data, server);
         var s = new PlayerSession { _p = Process.Start(info) };
         s._p.ErrorDataReceived += (o, e) => { };
         s._p.BeginErrorReadLine();
