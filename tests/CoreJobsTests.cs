@@ -12,7 +12,6 @@ public class CoreJobsTests
         ("TotalMoney", 7), ("BestScore", 3), ("ShipName", 1), ("OpenShips", "{\"OpenShips\":[0,1]}"));
 
     /// <summary>The printout of each `screen` command, in order.</summary>
-    static string[] Screens(string output) => output.Split("> screen").Skip(1).ToArray();
 
     [Fact]
     public void StartShowsMenuAndFirstLaunchAgreement()
@@ -33,7 +32,7 @@ public class CoreJobsTests
     public void AgreementRejectedStillStartsTheFirstGame()
     {
         string data = PlayerRun.NewData();
-        var s = Screens(PlayerRun.Run(data, "toggle agreeTgl off; screen; click closeBtn; wait 1; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(data, "toggle agreeTgl off; screen; click closeBtn; wait 1; screen"));
         Assert.Contains("button closeBtn", s[0]);
         Assert.Contains("button confirmBtn (disabled)", s[0]);
         Assert.Contains("in game", s[1]);
@@ -45,7 +44,7 @@ public class CoreJobsTests
     [Fact]
     public void PlayBeginsAfterLaunchWithChosenSkin()
     {
-        var s = Screens(PlayerRun.Run(Seeded(), "click playBtn; wait 0.9; screen; wait 0.2; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), "click playBtn; wait 0.9; screen; wait 0.2; screen"));
         Assert.Contains("in menu", s[0]);
         Assert.Contains("window ViewGameWindow", s[1]);
         Assert.Contains("text scoreText \"0\"", s[1]);
@@ -57,7 +56,7 @@ public class CoreJobsTests
     [Fact]
     public void FlightOffScreenEndsInAsteroidField()
     {
-        var s = Screens(PlayerRun.Run(Seeded(), "click playBtn; wait 1.2; tap; screen; wait 6; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), "click playBtn; wait 1.2; tap; screen; wait 6; screen"));
         Assert.Matches(@"ship CatShip .* OutOrbit .* fuel 5/6", s[0]);
         Assert.Contains("window ViewLoseWindow", s[1]);
         Assert.Contains("asteroid field", s[1]);
@@ -68,7 +67,7 @@ public class CoreJobsTests
     public void LoseWindowShowsRunAndCountsDownToMenu()
     {
         string data = Seeded();
-        var s = Screens(PlayerRun.Run(data, LoseRun + "; screen; wait 11; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(data, LoseRun + "; screen; wait 11; screen"));
         foreach (var t in new[] { "lastScoreText \"0\"", "bestScoreText \"30\"", "moneyText \"7\"", "progressText \"0%\"", "continuePriceText \"200\"" })
             Assert.Contains("text " + t, s[0]);
         Assert.Contains("button watchAdBtn\n", s[0]);
@@ -81,7 +80,7 @@ public class CoreJobsTests
     [Fact]
     public void TryAgainNearCountdownEndAndMainMenu()
     {
-        var s = Screens(PlayerRun.Run(Seeded(), LoseRun + "; wait 5; screen; click tryAgainBtn; tap; wait 0.5; screen; wait 2.5; screen; wait 3; click mainMenuBtn; wait 0.5; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), LoseRun + "; wait 5; screen; click tryAgainBtn; tap; wait 0.5; screen; wait 2.5; screen; wait 3; click mainMenuBtn; wait 0.5; screen"));
         Assert.Matches("text timerText \"[123]\"", s[0]);
         Assert.Contains("window ViewGameWindow", s[1]);
         Assert.DoesNotContain("ViewLoseWindow", s[1]);
@@ -95,7 +94,7 @@ public class CoreJobsTests
     public void TutorialPausesTwiceThenIsPassed()
     {
         string data = PlayerRun.NewData();
-        var s = Screens(PlayerRun.Run(data, "click confirmBtn; wait 8; screen; tap; wait 8; screen; tap; wait 3; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(data, "click confirmBtn; wait 8; screen; tap; wait 8; screen; tap; wait 3; screen"));
         Assert.Contains("timeScale 0 in game, planets passed 0", s[0]);
         Assert.Contains("hint Tutorial_0", s[0]);
         Assert.Contains("timeScale 0 in game, planets passed 1", s[1]);

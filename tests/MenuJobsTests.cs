@@ -15,7 +15,7 @@ public class MenuJobsTests
         PlayerRun.Seed(new (string, object)[] { ("ShownAgreement", 1), ("FirstPlayed", 1) }.Concat(more).ToArray());
 
     /// <summary>The printout of the n-th `screen` command.</summary>
-    static string Screen(string output, int n) => output.Split("> screen")[n];
+    static string Screen(string output, int n) => PlayerRun.Screens(output)[n - 1];
 
     [Fact]
     public void SkinsBrowseAndUnlockByStars()

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Xunit;
 
@@ -16,16 +15,13 @@ public class PlayJobsTests
     static string Seeded(params (string, object)[] more) =>
         PlayerRun.Seed(new (string, object)[] { ("ShownAgreement", 1), ("ApplyAgreement", 1) }.Concat(more).ToArray());
 
-    /// <summary>The printouts of every `screen` command, in order.</summary>
-    static string[] Screens(string output) => output.Split("> screen").Skip(1).ToArray();
-
     [Fact]
     public void PickupsGiveMoneyFuelAndTheLastShipPartOpensTheShip()
     {
         // Four of the Robot's five parts are collected already; the planet after the tutorial's
         // second jump drops stars and one part, and that jump crosses the energy.
         string data = Seeded(("CollectedShipItems", "{\"ShipItems\":[{\"Ship\":3,\"Count\":4}]}"));
-        var s = Screens(PlayerRun.Run(data, TutorialGame));
+        var s = PlayerRun.Screens(PlayerRun.Run(data, TutorialGame));
 
         Assert.Contains("fuel 5/6", s[0]);
         Assert.Contains("planets passed 2", s[1]);
@@ -42,7 +38,7 @@ public class PlayJobsTests
     public void ContinueByStarsDoublesThePriceThenByAnAdOnce()
     {
         string data = Seeded(("FirstPlayed", 1), ("TutorialPassed", 1), ("TotalMoney", 700));
-        var s = Screens(PlayerRun.Run(data,
+        var s = PlayerRun.Screens(PlayerRun.Run(data,
             "click playBtn; wait 26; screen; click continueBtn; screen; click continueBtn; wait 1; screen;" +
             "wait 26; screen; click continueBtn; click continueBtn; wait 26; screen;" +
             "click continueBtn; click watchAdBtn; wait 1; screen; click continueBtn; wait 1; screen; wait 26; screen"));
@@ -74,7 +70,7 @@ public class PlayJobsTests
     public void GalaxyQueuesPlanetsWithFillersAndAFirstPassOpensTheCap()
     {
         string data = Seeded();
-        var s = Screens(PlayerRun.Run(data, TutorialGame));
+        var s = PlayerRun.Screens(PlayerRun.Run(data, TutorialGame));
 
         // Planet #0, a filler asteroid, then planet #1.
         Assert.Contains("asteroid GalaxyAsteroid", s[0]);

@@ -70,6 +70,9 @@ public static class PlayerRun
         }
     }
 
+    /// <summary>The printouts of every `screen` command, in order.</summary>
+    public static string[] Screens(string output) => output.Split("> screen").Skip(1).ToArray();
+
     /// <summary>The printout of the last `screen` command.</summary>
     public static string LastScreen(string output)
     {
