@@ -46,10 +46,6 @@ public class ShipSkin : MonoBehaviour
                     ResourcesHolder.GetShipsProperties().GetSkinProperty(ship).UnlockMethods[i].Product);
             }
         }
-
-        // Subscribed on every Activate but removed only in OnDisable. Activating twice while
-        // enabled adds the handler twice.
-        PlayerProfile.OnShipOpened += OnOpenShip;
     }
 
     private void PlayBtnActive()
@@ -66,6 +62,11 @@ public class ShipSkin : MonoBehaviour
             // The null check skips buttons that were already destroyed.
             _unlockObjects.ForEach(b => { if (b) b.Deactivate(); });
         }
+    }
+
+    private void OnEnable()
+    {
+        PlayerProfile.OnShipOpened += OnOpenShip;
     }
 
     private void OnDisable()

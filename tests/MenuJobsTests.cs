@@ -18,11 +18,11 @@ public class MenuJobsTests
     static string Screen(string output, int n) => PlayerRun.Screens(output)[n - 1];
 
     [Fact]
-    public void SkinsBrowseAndUnlockByStars()
+    public void SkinsBrowseAndUnlockByStarsAfterTheMenuIsShownAgain()
     {
         string data = Data(("TutorialPassed", 1), ("TotalMoney", 600));
         string run = PlayerRun.Run(data, "click nextSkinBtn; wait 1; screen; swipe left; wait 1; screen; swipe right; wait 1;" +
-                                         "click UnlockByStars; wait 1; screen; click playBtn; wait 2; screen");
+                                         "click settingsBtn; wait 1; click backBtn; wait 1; click UnlockByStars; wait 1; screen; click playBtn; wait 2; screen");
         string cat = Screen(run, 1), alien = Screen(run, 2), bought = Screen(run, 3);
         Assert.Contains("text SkinName \"Cat\"", cat);
         Assert.Contains("button UnlockByStars", cat);
