@@ -66,6 +66,7 @@ public class GameManager : MonoBehaviour, IGameManager {
             PlayerProfile.TotalStartLevelCount += 1;
             _galaxyIndex = 0;
         };
+        OnGameContinue += () => { PlayerProfile.TotalContinueLevelCount += 1; };
         OnPreGameClose += () => {
             PlayerProfile.LastScore = planetsPassedInThisSession;
             planetsPassedInThisSession = 0;

@@ -34,16 +34,19 @@ public class ExtraJobsTests
     }
 
     [Fact]
-    public void FifthGameSendsTheTotalAndTheMilestoneToTheServer()
+    public void FifthGameAndAContinueSendTheGameplayTotalAndTheMilestoneToTheServer()
     {
         var server = new GameServer.Server(PlayerRun.NewData(), TextWriter.Null);
         server.Start(0);
         try
         {
-            PlayerRun.Run(Returning(("TotalStartLevelCount", 4)), "click playBtn; wait 2", server.Url);
+            string data = Returning(("TotalStartLevelCount", 4), ("TotalMoney", 200));
+            PlayerRun.Run(data, "click playBtn; wait 26; click continueBtn; click continueBtn; wait 1", server.Url);
             var stats = server.Statistics;
             Assert.Contains(stats, l => l.StartsWith("stat event ") && l.EndsWith(" event=user_gameplays_total value=5"));
             Assert.Contains(stats, l => l.Contains(" event=user_gameplays_5 "));
+            Assert.Contains(stats, l => l.EndsWith(" event=user_gameplays_total value=6")); // the continue counts too
+            Assert.Contains("\"TotalContinueLevelCount\":1", PlayerRun.Prefs(data));
         }
         finally { server.Stop(); }
     }

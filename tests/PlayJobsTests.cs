@@ -64,6 +64,7 @@ public class PlayJobsTests
         Assert.DoesNotContain("watchAdBtn", s[7]);
         Assert.DoesNotContain("continueBtn", s[7]);
         Assert.Contains("\"TotalMoney\":100", PlayerRun.Prefs(data));
+        Assert.Contains("\"TotalContinueLevelCount\":3", PlayerRun.Prefs(data)); // two by stars, one by the ad
     }
 
     [Fact]
