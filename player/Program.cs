@@ -84,11 +84,11 @@ namespace Player
             return true;
         }
 
-        /// <summary>Components T in the open windows whose path (Window/child/...) equals NAME or ends with /NAME.</summary>
-        static List<(string path, T c)> Find<T>(string name) where T : Component
+        /// <summary>Components T in these windows whose path (Window/child/...) equals NAME or ends with /NAME.</summary>
+        static List<(string path, T c)> Find<T>(string name, IEnumerable<WindowViewBase> windows) where T : Component
         {
             var res = new List<(string, T)>();
-            foreach (var w in View.OpenWindows())
+            foreach (var w in windows)
                 foreach (var c in w.GetComponentsInChildren<T>(true))
                 {
                     var p = View.PathIn(w, c.transform);
@@ -97,11 +97,21 @@ namespace Player
             return res;
         }
 
-        /// <summary>The usable match if any (active, interactable), else the first, else a "not found" message.</summary>
+        /// <summary>
+        /// The usable match (active, interactable) in the window on top, else the first, else a "not found"
+        /// message. The window on top takes the pointer, as its full-screen panel does in Unity.
+        /// </summary>
         T Pick<T>(string name, Func<T, bool> usable, string kind) where T : Component
         {
-            var all = Find<T>(name);
-            if (all.Count == 0) { o.WriteLine($"no {kind} '{name}' in the open windows"); return null; }
+            var top = View.TopWindow();
+            var all = top ? Find<T>(name, new[] { top }) : new List<(string path, T c)>();
+            if (all.Count == 0)
+            {
+                var under = Find<T>(name, View.OpenWindows().Where(w => w != top));
+                o.WriteLine(under.Count == 0 ? $"no {kind} '{name}' in the open windows"
+                    : $"no {kind} '{name}' in the window on top, {top.GetType().Name}: {under[0].path} is covered by it");
+                return null;
+            }
             var ok = all.Where(x => usable(x.c)).ToList();
             if (ok.Count > 1) o.WriteLine($"({ok.Count} {kind}s match '{name}', using {ok[0].path})");
             if (ok.Count == 0)
@@ -148,18 +158,14 @@ namespace Player
             Host.Frame();
         }
 
-        /// <summary>Drives the drag handlers of the swipe target (UIScrollRect or PointerOnObject) of the open windows.</summary>
+        /// <summary>Drives the drag handlers of the swipe target (UIScrollRect or PointerOnObject) of the window on top.</summary>
         void Swipe(string dir)
         {
             if (dir != "left" && dir != "right") { o.WriteLine("usage: swipe left|right"); return; }
-            Component target = null;
-            foreach (var w in View.OpenWindows().Reverse())
-            {
-                target = w.GetComponentsInChildren<UIScrollRect>(false).FirstOrDefault(c => c.isActiveAndEnabled)
-                    ?? (Component)w.GetComponentsInChildren<PointerOnObject>(false).FirstOrDefault(c => c.isActiveAndEnabled);
-                if (target != null) break;
-            }
-            if (target == null) { o.WriteLine("nothing to swipe in the open windows"); return; }
+            var w = View.TopWindow();
+            Component target = !w ? null : w.GetComponentsInChildren<UIScrollRect>(false).FirstOrDefault(c => c.isActiveAndEnabled)
+                ?? (Component)w.GetComponentsInChildren<PointerOnObject>(false).FirstOrDefault(c => c.isActiveAndEnabled);
+            if (target == null) { o.WriteLine("nothing to swipe in the window on top"); return; }
             var d = new Vector2(dir == "left" ? -200f : 200f, 0);
             var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
             var e = new PointerEventData(EventSystem.current) { position = start, pressPosition = start, delta = d };
@@ -192,6 +198,9 @@ namespace Player
                 if (w && t.gameObject.activeSelf) yield return w;
             }
         }
+
+        /// <summary>The open window drawn on top: the active UIController child with the highest sibling index.</summary>
+        public static WindowViewBase TopWindow() => OpenWindows().LastOrDefault();
 
         public static string PathIn(WindowViewBase w, Transform t)
         {

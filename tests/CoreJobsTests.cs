@@ -4,8 +4,8 @@ using Xunit;
 /// <summary>DESIGN jobs 1 Start, 2 Agreement, 3 Play, 4 Fly, 6 Lose window, 8 Try again / Main menu, 20 Tutorial.</summary>
 public class CoreJobsTests
 {
-    /// <summary>Released a quarter orbit after the start, the ship leaves the screen sideways; the run ends in the asteroid field.</summary>
-    const string LoseRun = "click playBtn; wait 1.2; tap; wait 6";
+    /// <summary>Offline, OK closes the No Internet For Collect Bonus window over the menu first. Released a quarter orbit after the start, the ship leaves the screen sideways; the run ends in the asteroid field.</summary>
+    const string LoseRun = "click okBtn; click playBtn; wait 1.2; tap; wait 6";
 
     /// <summary>A player past the agreement and the tutorial: 7 stars, best score 3, the Cat skin open and chosen.</summary>
     static string Seeded() => PlayerRun.Seed(("ApplyAgreement", 1), ("ShownAgreement", 1), ("FirstPlayed", 1), ("TutorialPassed", 1),
@@ -16,7 +16,9 @@ public class CoreJobsTests
     [Fact]
     public void StartShowsMenuAndFirstLaunchAgreement()
     {
-        string first = PlayerRun.LastScreen(PlayerRun.Run(PlayerRun.NewData(), "screen"));
+        string run = PlayerRun.Run(PlayerRun.NewData(), "click playBtn; wait 2; screen"), first = PlayerRun.LastScreen(run);
+        Assert.Contains("no button 'playBtn' in the window on top, ViewAgreementWindow", run); // the agreement covers the menu
+        Assert.Contains("in menu", first);
         Assert.Contains("window ViewMainMenuWindow", first);
         Assert.Contains("text moneyText \"0\"", first);
         Assert.Contains("window ViewAgreementWindow", first);
@@ -44,7 +46,7 @@ public class CoreJobsTests
     [Fact]
     public void PlayBeginsAfterLaunchWithChosenSkin()
     {
-        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), "click playBtn; wait 0.9; screen; wait 0.2; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), "click okBtn; click playBtn; wait 0.9; screen; wait 0.2; screen"));
         Assert.Contains("in menu", s[0]);
         Assert.Contains("window ViewGameWindow", s[1]);
         Assert.Contains("text scoreText \"0\"", s[1]);
@@ -56,7 +58,7 @@ public class CoreJobsTests
     [Fact]
     public void FlightOffScreenEndsInAsteroidField()
     {
-        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), "click playBtn; wait 1.2; tap; screen; wait 6; screen"));
+        var s = PlayerRun.Screens(PlayerRun.Run(Seeded(), "click okBtn; click playBtn; wait 1.2; tap; screen; wait 6; screen"));
         Assert.Matches(@"ship CatShip .* OutOrbit .* fuel 5/6", s[0]);
         Assert.Contains("window ViewLoseWindow", s[1]);
         Assert.Contains("asteroid field", s[1]);
@@ -103,7 +105,7 @@ public class CoreJobsTests
         Assert.Contains("text scoreText \"20\"", s[2]);
         Assert.Contains("\"TutorialPassed\":1", PlayerRun.Prefs(data));
 
-        string again = PlayerRun.LastScreen(PlayerRun.Run(data, "click playBtn; wait 8; screen"));
+        string again = PlayerRun.LastScreen(PlayerRun.Run(data, "click okBtn; click playBtn; wait 8; screen"));
         Assert.Contains("timeScale 1 in game", again);
         Assert.DoesNotContain("hint Tutorial", again);
     }

@@ -19,7 +19,7 @@ public class ExtraJobsTests
     public void PlanetsWindowShowsAPagePerGalaxyWithUnpassedPlanetsCapped()
     {
         var s = Screens(PlayerRun.Run(Returning(("PassedPlanetsCount", 12)),
-            "click planetsBtn; screen; swipe left; wait 1; screen; swipe right; wait 1; screen; click backBtn; screen"));
+            "click okBtn; click planetsBtn; screen; swipe left; wait 1; screen; swipe right; wait 1; screen; click backBtn; screen"));
         Assert.Contains("window ViewPlanetsWindow", s[0]);
         Assert.DoesNotContain("window ViewMainMenuWindow", s[0]);
         Assert.Contains("text galaxyNumber \"1\"", s[0]);
@@ -41,7 +41,7 @@ public class ExtraJobsTests
         try
         {
             string data = Returning(("TotalStartLevelCount", 4), ("TotalMoney", 200));
-            PlayerRun.Run(data, "click playBtn; wait 26; click continueBtn; click continueBtn; wait 1", server.Url);
+            PlayerRun.Run(data, "wait 1; click collectBtn; wait 1; click playBtn; wait 26; click continueBtn; click continueBtn; wait 1", server.Url);
             var stats = server.Statistics;
             Assert.Contains(stats, l => l.StartsWith("stat event ") && l.EndsWith(" event=user_gameplays_total value=5"));
             Assert.Contains(stats, l => l.Contains(" event=user_gameplays_5 "));
@@ -56,7 +56,7 @@ public class ExtraJobsTests
     {
         string data = Returning();
         var s = Screens(PlayerRun.Run(data,
-            "screen; click settingsBtn; toggle musicTgl off; toggle soundTgl off; screen; click backBtn; click playBtn; wait 0.5; screen; wait 1; screen"));
+            "click okBtn; screen; click settingsBtn; toggle musicTgl off; toggle soundTgl off; screen; click backBtn; click playBtn; wait 0.5; screen; wait 1; screen"));
         Assert.Contains("music MenuMusic playing volume 1\n", s[0].Replace("\r", ""));
         Assert.Contains("music MenuMusic playing volume 1 (muted)", s[1]);
         Assert.Matches(@"sounds (\w+ \(muted\)(, )?)+\r?\n", s[1]);          // every sound source muted

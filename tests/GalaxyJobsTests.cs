@@ -16,7 +16,8 @@ public class GalaxyJobsTests
 
     static PlayerSession Start(out string data)
     {
-        data = PlayerRun.Seed(("ShownAgreement", 1), ("ApplyAgreement", 1), ("FirstPlayed", 1), ("TutorialPassed", 1), ("TotalMoney", 1000000));
+        data = PlayerRun.Seed(("ShownAgreement", 1), ("ApplyAgreement", 1), ("FirstPlayed", 1), ("TutorialPassed", 1), ("TotalMoney", 1000000),
+            ("LastTimeGrabDailyBonus", DateTime.UtcNow.ToBinary().ToString())); // offline, no No Internet For Collect Bonus window then
         var p = PlayerSession.Start(data);
         p.Send("click playBtn\nwait 1.5");
         return p;
@@ -57,9 +58,9 @@ public class GalaxyJobsTests
                 return s;
             }
             off = Regex.IsMatch(s, @"^ship \S+ \S+ off-screen", RegexOptions.Multiline) ? off + 1 : 0;
-            if (s.Contains("window ViewNoInternetForCollectBonusWindow"))
+            if (s.Contains("window ViewSaveProgressWindow"))
             {
-                p.Send("click okBtn");
+                p.Send("click closeBtn");
             }
             else if (s.Contains("window ViewContinueGameWindow"))
             {

@@ -21,7 +21,7 @@ public class MenuJobsTests
     public void SkinsBrowseAndUnlockByStarsAfterTheMenuIsShownAgain()
     {
         string data = Data(("TutorialPassed", 1), ("TotalMoney", 600));
-        string run = PlayerRun.Run(data, "click nextSkinBtn; wait 1; screen; swipe left; wait 1; screen; swipe right; wait 1;" +
+        string run = PlayerRun.Run(data, "click okBtn; click nextSkinBtn; wait 1; screen; swipe left; wait 1; screen; swipe right; wait 1;" +
                                          "click settingsBtn; wait 1; click backBtn; wait 1; click UnlockByStars; wait 1; screen; click playBtn; wait 2; screen");
         string cat = Screen(run, 1), alien = Screen(run, 2), bought = Screen(run, 3);
         Assert.Contains("text SkinName \"Cat\"", cat);
@@ -41,7 +41,7 @@ public class MenuJobsTests
     public void StoreAnswersUnpaidAndNothingUnlocks()
     {
         string data = Data(("TutorialPassed", 1));
-        string run = PlayerRun.Run(data, "click nextSkinBtn; wait 1; click nextSkinBtn; wait 1; click nextSkinBtn; wait 1;" +
+        string run = PlayerRun.Run(data, "click okBtn; click nextSkinBtn; wait 1; click nextSkinBtn; wait 1; click nextSkinBtn; wait 1;" +
                                          "click nextSkinBtn; wait 1; click nextSkinBtn; wait 1; click UnlockByPurchase; wait 1; screen;" +
                                          "click settingsBtn; wait 1; click removeAdsBtn; wait 1; screen");
         string guitar = Screen(run, 1);
@@ -57,10 +57,10 @@ public class MenuJobsTests
     public void SettingsKeepTogglesOpenNameAndClearProgress()
     {
         string data = Data(("TutorialPassed", 1), ("TotalMoney", 600));
-        string first = PlayerRun.Run(data, "click settingsBtn; wait 1; toggle soundTgl off; toggle musicTgl off; click backBtn; wait 1; screen");
+        string first = PlayerRun.Run(data, "click okBtn; click settingsBtn; wait 1; toggle soundTgl off; toggle musicTgl off; click backBtn; wait 1; screen");
         Assert.Contains("window ViewMainMenuWindow", Screen(first, 1));
         Assert.DoesNotContain("ViewSettingsWindow", Screen(first, 1));
-        string second = PlayerRun.Run(data, "click settingsBtn; wait 1; screen; click changeNameBtn; wait 1; screen; click clearProgress");
+        string second = PlayerRun.Run(data, "click okBtn; click settingsBtn; wait 1; screen; click clearProgress; click changeNameBtn; wait 1; screen");
         Assert.Contains("toggle soundTgl off", Screen(second, 1));
         Assert.Contains("toggle musicTgl off", Screen(second, 1));
         Assert.Contains("window ViewUserNameWindow", Screen(second, 2));
@@ -77,8 +77,8 @@ public class MenuJobsTests
         try
         {
             string data = Data(("TutorialPassed", 1), ("BestScore", 7));
-            string run = PlayerRun.Run(data, "click settingsBtn; wait 1; click changeNameBtn; wait 1; screen;" +
-                                             "type playerNameInput   Ann    Lee; click savePlayerNameBtn; wait 2; click collectBtn; wait 2; screen", server.Url);
+            string run = PlayerRun.Run(data, "wait 1; click collectBtn; wait 1; click settingsBtn; wait 1; click changeNameBtn; wait 1; screen;" +
+                                             "type playerNameInput   Ann    Lee; click savePlayerNameBtn; wait 2; screen", server.Url);
             Assert.Contains("button savePlayerNameBtn (disabled)", Screen(run, 1));
             Assert.Contains("playerNameInput now \"Ann Lee\"", run);
             string board = Screen(run, 2);

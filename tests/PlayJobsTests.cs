@@ -39,7 +39,7 @@ public class PlayJobsTests
     {
         string data = Seeded(("FirstPlayed", 1), ("TutorialPassed", 1), ("TotalMoney", 700));
         var s = PlayerRun.Screens(PlayerRun.Run(data,
-            "click playBtn; wait 26; screen; click continueBtn; screen; click continueBtn; wait 1; screen;" +
+            "click okBtn; click playBtn; wait 26; screen; click continueBtn; screen; click continueBtn; wait 1; screen;" +
             "wait 26; screen; click continueBtn; click continueBtn; wait 26; screen;" +
             "click continueBtn; click watchAdBtn; wait 1; screen; click continueBtn; wait 1; screen; wait 26; screen"));
 
