@@ -14,7 +14,7 @@ namespace Player
     public static class Program
     {
         public const string Usage =
-            "commands: screen | wait SECONDS | tap | key KEYCODE | click NAME | toggle NAME on|off | type NAME TEXT | swipe left|right | open WINDOW | extras | quit";
+            "commands: screen | wait SECONDS | tap | key KEYCODE | click NAME | toggle NAME on|off | type NAME TEXT | swipe left|right | open WINDOW | away | extras | quit";
 
         /// <summary>dotnet run --project player -- [--data DIR] [--server URL] [extras]; commands on stdin until quit or EOF.</summary>
         public static int Main(string[] args)
@@ -30,6 +30,7 @@ namespace Player
             string line;
             while ((line = Console.In.ReadLine()) != null)
                 if (!cmd.Run(line)) break;
+            Host.LeaveApp(); // quitting a phone app leaves it first
             PlayerPrefs.Save(); // Unity writes PlayerPrefs when the application quits
             return 0;
         }
@@ -68,6 +69,7 @@ namespace Player
                     case "toggle": Toggle(arg); break;
                     case "type": Type(raw.Substring(parts[0].Length).TrimStart()); break;
                     case "swipe": Swipe(arg); break;
+                    case "away": Host.LeaveApp(); Host.Frame(); Host.ReturnToApp(); Host.Frame(); break;
                     case "extras": Scene.Extras(o); break;
                     case "open": // a window nothing in the scripts opens (EnableNotifications), through the game's own queue
                         if (!Enum.TryParse<eWindowName>(arg, true, out var wn) || wn == eWindowName.None) { o.WriteLine("unknown window " + arg); break; }

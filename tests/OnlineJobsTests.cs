@@ -95,6 +95,35 @@ public class OnlineJobsTests
         Assert.Equal(1, Int(data, "VisitDayByDayThreeDays"));
     }
 
+    /// <summary>
+    /// What the device tells the game: each start and each return counts a session; quitting leaves the app,
+    /// which saves LastTimePlayed; coming back fetches the server time again (a new server day opens the
+    /// daily bonus); the advertising id is sent once it can reach the server, and not again.
+    /// </summary>
+    [Fact]
+    public void StartsAndReturnsCountSessionsRefetchServerTimeAndSendTheAdvertisingIdOnce()
+    {
+        string data = Seed(("LastTimeGrabDailyBonus", Day(0)));
+        PlayerRun.Run(data, "wait 1");
+        Assert.True(DateTime.UtcNow - Time(data, "LastTimePlayed") < TimeSpan.FromMinutes(1));
+        var day = DateTime.UtcNow;
+        var s = new GameServer.Server(PlayerRun.NewData(), TextWriter.Null) { Clock = () => day };
+        s.Start(0);
+        try
+        {
+            using (var p = PlayerSession.Start(data, s.Url))
+            {
+                Assert.DoesNotContain("ViewDailyBonusWindow", p.Send("wait 1\nscreen"));
+                day = day.AddDays(1);
+                Assert.Contains("window ViewDailyBonusWindow", p.Send("away\nwait 1\nscreen"));
+            }
+            PlayerRun.Run(data, "wait 1", s.Url);
+            Assert.Single(s.Statistics, l => l.StartsWith("stat advertising ") && l.Contains(" advertisingId="));
+            Assert.Equal(4, Int(data, "SessionsCount"));
+        }
+        finally { s.Stop(); }
+    }
+
     /// <summary>TimersController's day rules: daily step kept after one day, reset after two;
     /// return bonus not after one day; day-by-day count goes on the next day, restarts later.</summary>
     [Fact]

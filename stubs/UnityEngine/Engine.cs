@@ -463,6 +463,10 @@ namespace UnityEngine.StandIn
                     if (!Object.IsAlive(mb) || mb.m_started) continue;
                     if (!mb.isActiveAndEnabled) continue; // re-queued on next OnEnable
                     mb.m_started = true;
+                    // As Unity does on a phone, a starting script hears that the app has focus and is not paused.
+                    Send(mb, Msg.OnApplicationFocus, true);
+                    Send(mb, Msg.OnApplicationPause, false);
+                    if (!Object.IsAlive(mb) || !mb.isActiveAndEnabled) continue;
                     var mi = Methods(mb.GetType())[(int)Msg.Start];
                     var r = Call(mb, mi);
                     if (r is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) StartCoroutine(mb, e, "Start");

@@ -48,6 +48,10 @@ namespace UnityEngine.StandIn
         /// <summary>Sends OnApplicationPause(paused) to every active script, as the OS would.</summary>
         public static void ApplicationPause(bool paused) => Engine.SendAll(Engine.Msg.OnApplicationPause, paused);
         public static void ApplicationFocus(bool focus) => Engine.SendAll(Engine.Msg.OnApplicationFocus, focus);
+        /// <summary>The app leaves the foreground: focus lost, then paused.</summary>
+        public static void LeaveApp() { ApplicationFocus(false); ApplicationPause(true); }
+        /// <summary>The app comes back: unpaused, then focused.</summary>
+        public static void ReturnToApp() { ApplicationPause(false); ApplicationFocus(true); }
 
         /// <summary>Destroys everything; resets Time, Input, the resource cache, and reloads PlayerPrefs.</summary>
         public static void Reset()
@@ -120,11 +124,15 @@ namespace UnityEngine
             Debug.Log("OpenURL: " + url);
             StandIn.Host.OpenUrl?.Invoke(url);
         }
-        /// <summary>Answers as a device without advertising-id services does.</summary>
+        /// <summary>
+        /// Answers as a phone with tracking on: the device's advertising id, the same for the same data
+        /// folder (the player's device), made from a hash of that folder's full path.
+        /// </summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
-            delegateMethod?.Invoke("", false, "Advertising identifier is not supported on this device");
-            return false;
+            var hash = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(System.IO.Path.GetFullPath(StandIn.Host.DataFolder)));
+            delegateMethod?.Invoke(new Guid(hash).ToString(), true, "");
+            return true;
         }
         public static void Quit() { Debug.Log("Application.Quit"); }
     }
