@@ -87,6 +87,12 @@ public class ExtraJobsTests
         string o = PlayerRun.Run(Returning(), "extras; screen");
         Assert.Contains("DragCamera double tap -> Camera.main orthographicSize 6 -> 1", o);
         Assert.Contains("DragCamera double tap -> Camera.main orthographicSize 1 -> 7.35", o);
+        // DragCamera's formula: the screen delta in world units (2 * orthographicSize per 1920 px of height), the camera moving against it
+        var drag = Regex.Match(o, @"drag \(300,150\) px at orthographicSize ([\d.]+) -> Camera.main \((-?[\d.]+),(-?[\d.]+)\) -> \((-?[\d.]+),(-?[\d.]+)\)");
+        double D(int g) => double.Parse(drag.Groups[g].Value, System.Globalization.CultureInfo.InvariantCulture);
+        double k = 2 * D(1) / 1920;
+        Assert.Equal(D(2) - 300 * k, D(4), 0.01);
+        Assert.Equal(D(3) - 150 * k, D(5), 0.01);
         Assert.Contains("SimplexTest placed 5 bodies", o);
         Assert.Equal(5, Regex.Matches(o, @"  Sphere at \(.+\) diameter [1-3]").Count);
         Assert.Contains("UTNotifications.JSON.Parse -> {\"title\":\"Daily bonus\",\"stars\":100,\"days\":[1,2,3]}", o);

@@ -102,17 +102,19 @@ namespace UnityEngine
         internal static readonly Queue<(bool mouse, int code)> s_queue = new Queue<(bool, int)>();
         internal static readonly HashSet<(bool, int)> s_down = new HashSet<(bool, int)>(), s_up = new HashSet<(bool, int)>(), s_held = new HashSet<(bool, int)>();
         internal static Vector3 s_mousePosition;
+        /// <summary>Mouse button 0 stays held from its press until this is cleared (Host.MouseDown/MouseUp).</summary>
+        internal static bool s_mouseHeld;
         internal static void BeginFrame()
         {
             s_down.Clear(); s_up.Clear();
-            foreach (var h in s_held) s_up.Add(h);
-            s_held.Clear();
+            foreach (var h in s_held) if (!s_mouseHeld || h != (true, 0)) s_up.Add(h);
+            s_held.ExceptWith(s_up);
             if (s_queue.Count > 0 && !s_up.Contains(s_queue.Peek()))
             {
                 var e = s_queue.Dequeue(); s_down.Add(e); s_held.Add(e);
             }
         }
-        internal static void Reset() { s_queue.Clear(); s_down.Clear(); s_up.Clear(); s_held.Clear(); s_mousePosition = Vector3.zero; }
+        internal static void Reset() { s_queue.Clear(); s_down.Clear(); s_up.Clear(); s_held.Clear(); s_mousePosition = Vector3.zero; s_mouseHeld = false; }
         public static Vector3 mousePosition => s_mousePosition;
         public static bool GetMouseButtonDown(int button) => s_down.Contains((true, button));
         public static bool GetMouseButtonUp(int button) => s_up.Contains((true, button));

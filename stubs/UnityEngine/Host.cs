@@ -42,6 +42,10 @@ namespace UnityEngine.StandIn
         /// <summary>Mouse button 0 goes down on the next frame and up on the frame after.</summary>
         public static void Tap() => Input.s_queue.Enqueue((true, 0));
         public static void Tap(Vector3 screenPosition) { MousePosition = screenPosition; Tap(); }
+        /// <summary>Mouse button 0 goes down at that point on the next frame and stays held, while MousePosition may move, until MouseUp.</summary>
+        public static void MouseDown(Vector3 screenPosition) { Input.s_mouseHeld = true; Tap(screenPosition); }
+        /// <summary>The held mouse button 0 goes up on the next frame.</summary>
+        public static void MouseUp() => Input.s_mouseHeld = false;
         /// <summary>The key goes down on the next frame and up on the frame after.</summary>
         public static void PressKey(KeyCode key) => Input.s_queue.Enqueue((false, (int)key));
 
