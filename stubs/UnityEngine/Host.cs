@@ -103,7 +103,7 @@ namespace UnityEngine
     public static class Application
     {
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
-        public static string identifier => "com.norretor.gravityglide";
+        public static string identifier => "com.example.game";
         public static string version => "1.0";
         public static string productName => "Game";
         public static RuntimePlatform platform => RuntimePlatform.Android;
