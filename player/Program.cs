@@ -24,7 +24,7 @@ namespace Player
             var o = Console.Out;
             if (rest.Contains("extras")) { Scene.Extras(o); return 0; }
             Scene.Build();
-            o.WriteLine($"player: data {Path.GetFullPath(Host.DataFolder)}, server {Host.ServerUrl}");
+            o.WriteLine($"player: data {Path.GetFullPath(Host.DataFolder)}, server {Scene.ServerUrl}");
             o.WriteLine(Usage);
             var cmd = new Commands(o);
             string line;

@@ -4,7 +4,6 @@ using System.Globalization;
 using LitJson;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.StandIn;
 
 /// <summary>
 /// The game's client for its own server: connection check, server time, best score and
@@ -27,6 +26,12 @@ public class NetworkController : MonoBehaviour
     /// Seconds a request may take before it counts as failed.
     /// </summary>
     private const int TIMEOUT = 5;
+
+    /// <summary>
+    /// The game server's address, set in the scene.
+    /// </summary>
+    [SerializeField]
+    private string _serverUrl = "http://127.0.0.1:5080";
 
     #endregion
 
@@ -215,9 +220,9 @@ public class NetworkController : MonoBehaviour
     /// <summary>
     /// The server address is read on every call, so it can change between requests.
     /// </summary>
-    private static string Url(string path)
+    private string Url(string path)
     {
-        return Host.ServerUrl.TrimEnd('/') + path;
+        return _serverUrl.TrimEnd('/') + path;
     }
 
     /// <summary>

@@ -114,10 +114,9 @@ public class MenuRulesTests
     public void PurchaseUnlocksOnlyWhenPaid()
     {
         Host.DataFolder = PlayerRun.NewData();
-        Host.ServerUrl = PlayerRun.Offline;
         Host.Reset();
         StoreStandIn.Reset();
-        new GameObject("Network").AddComponent<NetworkController>();
+        Player.Scene.Set(new GameObject("Network").AddComponent<NetworkController>(), "_serverUrl", PlayerRun.Offline);
         var prefab = Resources.Load<OpenShipSkinRealMoney>("UnlockButtons/OpenShipSkinRealMoney");
         OpenShipSkinRealMoney MakeButton(eShipName ship, eStoreProducts product)
         {

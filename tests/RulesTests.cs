@@ -11,7 +11,6 @@ public class RulesFixture
 {
     public RulesFixture()
     {
-        Host.ServerUrl = PlayerRun.Offline;
         RulesTests.Launch(PlayerRun.NewData());
     }
 }
@@ -102,6 +101,7 @@ public class RulesTests : IClassFixture<RulesFixture>
         string data = PlayerRun.NewData();
         Launch(data);
         var net = new GameObject("NetworkController").AddComponent<NetworkController>();
+        Player.Scene.Set(net, "_serverUrl", PlayerRun.Offline);
         try
         {
             int best = 0, three = 0, five = 0;

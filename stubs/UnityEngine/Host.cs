@@ -11,7 +11,6 @@ namespace UnityEngine.StandIn
         public static string ResourcesFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         static string s_dataFolder = Environment.GetEnvironmentVariable("GAME_DATA") is string d && d != "" ? d : "./data";
         public static string DataFolder { get => s_dataFolder; set { s_dataFolder = value; PlayerPrefs.Unload(); } }
-        public static string ServerUrl { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER") is string s && s != "" ? s : "http://127.0.0.1:5080";
         /// <summary>Unscaled game seconds per frame.</summary>
         public static float FrameTime { get; set; } = 1f / 60f;
         /// <summary>Where Debug.Log/LogWarning/LogError write.</summary>
