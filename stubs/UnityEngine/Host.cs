@@ -56,7 +56,7 @@ namespace UnityEngine.StandIn
             Input.Reset();
             Resources.ClearCache();
             PlayerPrefs.Unload();
-            AudioListener.volume = 1; AudioListener.pause = false;
+            AudioListener.volume = 1;
             Camera.s_current = null;
             LastOpenedUrl = null;
             ErrorCount = 0; LastException = null;
