@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public float this[int i] { get => i == 0 ? x : y; set { if (i == 0) x = value; else y = value; } }
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y);
@@ -130,7 +129,6 @@ namespace UnityEngine
             set => this = Euler(value);
         }
         static float N(float rad) { float a = rad * Mathf.Rad2Deg % 360f; if (a < 0) a += 360f; if (a >= 360f - 1e-4f) a = 0; return a + 0f; }
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
             var f = forward.normalized;
@@ -233,10 +231,6 @@ namespace UnityEngine
         public float width { get => m_W; set => m_W = value; }
         public float height { get => m_H; set => m_H = value; }
         public Vector2 size { get => new Vector2(m_W, m_H); set { m_W = value.x; m_H = value.y; } }
-        public float xMin { get => MathF.Min(m_X, m_X + m_W); set { float o = xMax; m_X = value; m_W = o - m_X; } }
-        public float yMin { get => MathF.Min(m_Y, m_Y + m_H); set { float o = yMax; m_Y = value; m_H = o - m_Y; } }
-        public float xMax { get => MathF.Max(m_X, m_X + m_W); set => m_W = value - m_X; }
-        public float yMax { get => MathF.Max(m_Y, m_Y + m_H); set => m_H = value - m_Y; }
         public void Set(float x, float y, float w, float h) { m_X = x; m_Y = y; m_W = w; m_H = h; }
         public bool Equals(Rect o) => m_X == o.m_X && m_Y == o.m_Y && m_W == o.m_W && m_H == o.m_H;
         public override bool Equals(object o) => o is Rect r && Equals(r);

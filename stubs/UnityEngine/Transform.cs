@@ -15,16 +15,15 @@ namespace UnityEngine
         [NonSerialized] internal Vector3 m_localScale = Vector3.one;
         [NonSerialized] internal Transform m_parent;
         [NonSerialized] internal readonly List<Transform> m_children = new List<Transform>();
-        [NonSerialized] public bool hasChanged;
 
         internal Transform() { }
 
         internal virtual Vector3 GetLocalPosition() => m_localPosition;
         internal virtual void SetLocalPosition(Vector3 v) => m_localPosition = v;
 
-        public Vector3 localPosition { get => GetLocalPosition(); set { SetLocalPosition(value); hasChanged = true; } }
-        public Quaternion localRotation { get => m_localRotation; set { m_localRotation = Quaternion.Normalize(value); hasChanged = true; } }
-        public Vector3 localScale { get => m_localScale; set { m_localScale = value; hasChanged = true; } }
+        public Vector3 localPosition { get => GetLocalPosition(); set => SetLocalPosition(value); }
+        public Quaternion localRotation { get => m_localRotation; set => m_localRotation = Quaternion.Normalize(value); }
+        public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
         public Vector3 position
         {
             get => m_parent == null ? GetLocalPosition() : m_parent.TransformPoint(GetLocalPosition());
@@ -36,15 +35,11 @@ namespace UnityEngine
             set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
         public Transform GetChild(int index)
         {
@@ -52,16 +47,7 @@ namespace UnityEngine
             return m_children[index];
         }
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => m_parent == null ? Engine.RootIndex(gameObject) : m_parent.m_children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (m_parent == null) return;
-            var l = m_parent.m_children; l.Remove(this); l.Insert(Math.Clamp(index, 0, l.Count), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
         public Transform Find(string n)
         {
             var t = this;
@@ -99,7 +85,6 @@ namespace UnityEngine
             else if (this is RectTransform rt1) rt1.anchoredPosition = ap;
             bool now = go.activeInHierarchy;
             if (!was && now) Engine.Activate(go); else if (was && !now) Engine.Deactivate(go);
-            hasChanged = true;
         }
         static float D(float a, float b) => b == 0 ? a : a / b;
 
@@ -116,17 +101,7 @@ namespace UnityEngine
             p = Quaternion.Inverse(m_localRotation) * (p - GetLocalPosition());
             return new Vector3(D(p.x, m_localScale.x), D(p.y, m_localScale.y), D(p.z, m_localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
-
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             var q = Quaternion.Euler(eulers);
@@ -146,14 +121,6 @@ namespace UnityEngine
             var q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
-        }
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            var d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
         }
 
         internal static RectTransform ReplaceWithRect(GameObject go)
@@ -177,8 +144,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         Vector2 m_anchorMin = new Vector2(0.5f, 0.5f), m_anchorMax = new Vector2(0.5f, 0.5f), m_pivot = new Vector2(0.5f, 0.5f);
         Vector2 m_sizeDelta = new Vector2(100, 100), m_anchoredPosition;
 
@@ -196,7 +161,6 @@ namespace UnityEngine
         internal override void SetLocalPosition(Vector3 v) { m_anchoredPosition = (Vector2)v - AnchorRef(); m_localPosition.z = v.z; }
 
         public Vector2 anchoredPosition { get => m_anchoredPosition; set => m_anchoredPosition = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(m_anchoredPosition.x, m_anchoredPosition.y, m_localPosition.z); set { m_anchoredPosition = value; m_localPosition.z = value.z; } }
         public Vector2 anchorMin { get => m_anchorMin; set => m_anchorMin = value; }
         public Vector2 anchorMax { get => m_anchorMax; set => m_anchorMax = value; }
         public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
@@ -217,31 +181,6 @@ namespace UnityEngine
                 else size = m_sizeDelta + Vector2.Scale(ParentSize(), m_anchorMax - m_anchorMin);
                 return new Rect(-m_pivot.x * size.x, -m_pivot.y * size.y, size.x, size.y);
             }
-        }
-        public Vector2 offsetMin
-        {
-            get => m_anchoredPosition - Vector2.Scale(m_sizeDelta, m_pivot);
-            set { var d = value - offsetMin; m_sizeDelta -= d; m_anchoredPosition += Vector2.Scale(d, Vector2.one - m_pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get => m_anchoredPosition + Vector2.Scale(m_sizeDelta, Vector2.one - m_pivot);
-            set { var d = value - offsetMax; m_sizeDelta += d; m_anchoredPosition += Vector2.Scale(d, m_pivot); }
-        }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis; var s = m_sizeDelta; s[i] = size - ParentSize()[i] * (m_anchorMax[i] - m_anchorMin[i]); m_sizeDelta = s;
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
         public void ForceUpdateRectTransforms() { }
     }
