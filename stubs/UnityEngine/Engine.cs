@@ -16,13 +16,10 @@ namespace UnityEngine
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
         public static float time => s_inFixed ? s_fixedTime : s_time;
         public static float unscaledTime => s_unscaledTime;
-        public static float realtimeSinceStartup => s_unscaledTime;
-        public static float fixedTime => s_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get => s_timeScale; set => s_timeScale = Math.Max(0f, value); }
         public static int frameCount => s_frameCount;
-        public static bool inFixedTimeStep => s_inFixed;
         internal static void Reset() { s_deltaTime = s_unscaledDeltaTime = s_time = s_unscaledTime = s_fixedTime = 0; s_timeScale = 1; s_frameCount = 0; s_inFixed = false; fixedDeltaTime = 0.02f; }
     }
 
@@ -37,15 +34,6 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting { get { if (m_until < 0) m_until = Time.unscaledTime + waitTime; if (Time.unscaledTime < m_until) return true; m_until = -1; return false; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> m_p; public WaitUntil(Func<bool> predicate) { m_p = predicate; } public override bool keepWaiting => !m_p(); }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> m_p; public WaitWhile(Func<bool> predicate) { m_p = predicate; } public override bool keepWaiting => m_p(); }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -63,37 +51,13 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_done;
-        Action<AsyncOperation> m_completed;
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed { add { if (m_done) value(this); else m_completed += value; } remove { m_completed -= value; } }
-        internal void Complete() { m_done = true; var c = m_completed; m_completed = null; c?.Invoke(this); }
-        public Awaiter GetAwaiter() => new Awaiter(this);
-        public readonly struct Awaiter : System.Runtime.CompilerServices.INotifyCompletion
-        {
-            readonly AsyncOperation m_op;
-            public Awaiter(AsyncOperation op) { m_op = op; }
-            public bool IsCompleted => m_op.isDone;
-            public void OnCompleted(Action c) { if (m_op.isDone) c(); else m_op.completed += _ => c(); }
-            public void GetResult() { }
-        }
+        internal void Complete() { m_done = true; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Percent = 37, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41, Asterisk = 42, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
-        LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9, KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        None = 0, Space = 32,
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
     }
 
@@ -116,14 +80,7 @@ namespace UnityEngine
         public static Vector3 mousePosition => s_mousePosition;
         public static bool GetMouseButtonDown(int button) => s_down.Contains((true, button));
         public static bool GetMouseButtonUp(int button) => s_up.Contains((true, button));
-        public static bool GetMouseButton(int button) => s_held.Contains((true, button));
         public static bool GetKeyDown(KeyCode key) => s_down.Contains((false, (int)key)) || key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6 && GetMouseButtonDown(key - KeyCode.Mouse0);
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains((false, (int)key)) || key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6 && GetMouseButtonUp(key - KeyCode.Mouse0);
-        public static bool GetKey(KeyCode key) => s_held.Contains((false, (int)key)) || key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6 && GetMouseButton(key - KeyCode.Mouse0);
-        public static bool anyKey => s_held.Count > 0;
-        public static bool anyKeyDown => s_down.Count > 0;
-        public static int touchCount => 0;
-        public static bool multiTouchEnabled { get; set; } = true;
     }
 }
 
@@ -155,7 +112,6 @@ namespace UnityEngine.StandIn
         {
             int i = Components.IndexOf(old); if (i >= 0) Components[i] = now; s_typeCache.Clear();
         }
-        internal static int RootIndex(GameObject go) { int i = 0; foreach (var g in SceneObjects) { if (g == go) return i; if (g.transform.m_parent == null) i++; } return -1; }
 
         /// <summary>Live scene components of type T (any active state), in creation order.</summary>
         internal static T[] All<T>() where T : class
