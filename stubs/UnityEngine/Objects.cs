@@ -7,9 +7,8 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+    public enum PrimitiveType { Sphere, Cube }
 
     public class Object
     {
@@ -57,27 +56,7 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) { }
-
-        // ---- Find ----
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            var res = new List<Object>();
-            foreach (var go in Engine.SceneObjects.ToArray())
-            {
-                if (!IsAlive(go) || !includeInactive && !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) res.Add(go);
-                foreach (var c in go.m_components) if (IsAlive(c) && type.IsInstanceOfType(c)) res.Add(c);
-            }
-            return res.ToArray();
-        }
     }
 
     public sealed class GameObject : Object
@@ -112,7 +91,6 @@ namespace UnityEngine
             if (m_inScene) Engine.RegisterComponent(c);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => m_transform;
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
         public bool CompareTag(string t) => m_tag == t;
@@ -158,14 +136,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in m_components) if (c is T t && IsAlive(c)) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in m_components) if (type.IsInstanceOfType(c) && IsAlive(c)) return c; return null; }
-        public Component GetComponent(string type) { foreach (var c in m_components) if (c.GetType().Name == type && IsAlive(c)) return c; return null; }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => m_components.Where(IsAlive).OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) => m_components.Where(c => IsAlive(c) && type.IsInstanceOfType(c)).ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
@@ -174,8 +147,6 @@ namespace UnityEngine
             if (!includeInactive && m_inScene && !activeInHierarchy) return;
             CollectChildren(this, includeInactive, results);
         }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray();
         static void CollectChildren<T>(GameObject go, bool inactive, List<T> l)
         {
             if (!inactive && !go.m_activeSelf) return;
@@ -192,39 +163,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var t = m_transform; t != null; t = t.m_parent)
-                if (includeInactive || !m_inScene || t.gameObject.activeInHierarchy) l.AddRange(t.gameObject.GetComponents<T>());
-            return l.ToArray();
-        }
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var c in m_components.ToArray())
-                if (c is MonoBehaviour mb && IsAlive(mb)) any |= Engine.SendByName(mb, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public static GameObject Find(string name)
-        {
-            if (name != null && name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var r in Engine.SceneObjects.ToArray())
-                    if (r.m_transform.m_parent == null && r.name == parts[0] && r.activeInHierarchy)
-                    { var t = parts.Length > 1 ? r.transform.Find(parts[1]) : r.transform; if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; }
-                return null;
-            }
-            return Engine.SceneObjects.FirstOrDefault(g => IsAlive(g) && g.name == name && g.activeInHierarchy);
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.SceneObjects.FirstOrDefault(g => IsAlive(g) && g.m_tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects.Where(g => IsAlive(g) && g.m_tag == tag && g.activeInHierarchy).ToArray();
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
@@ -246,27 +184,11 @@ namespace UnityEngine
         public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
         public bool CompareTag(string t) => m_gameObject.CompareTag(t);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
-        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
-        public void GetComponentsInChildren<T>(List<T> results) => m_gameObject.GetComponentsInChildren(results);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => m_gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, options);
 
         // Engine hooks for built-in components (activation of their object / enabled state).
         internal virtual void EngineEnable() { }
@@ -296,10 +218,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool m_awoken, m_onEnableCalled, m_started, m_startPending;
         [NonSerialized] internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
-        [NonSerialized] public bool useGUILayout = true;
-        [NonSerialized] public bool runInEditMode;
-
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -310,17 +228,8 @@ namespace UnityEngine
             var e = (IEnumerator)mi.Invoke(this, mi.GetParameters().Length == 0 ? null : new[] { value });
             return Engine.StartCoroutine(this, e, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in m_coroutines.ToArray()) if (c.m_root == routine) Engine.StopCoroutine(c); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutine(routine); }
-        public void StopCoroutine(string methodName) { foreach (var c in m_coroutines.ToArray()) if (c.m_methodName == methodName) Engine.StopCoroutine(c); }
-        public void StopAllCoroutines() { foreach (var c in m_coroutines.ToArray()) Engine.StopCoroutine(c); }
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 
     public class ScriptableObject : Object
