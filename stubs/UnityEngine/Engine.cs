@@ -38,8 +38,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
-        internal string m_methodName;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal int m_resumeFrame;
@@ -277,7 +275,7 @@ namespace UnityEngine.StandIn
         }
 
         // ---------- coroutines ----------
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (!Object.IsAlive(mb) || !mb.gameObject.activeInHierarchy)
@@ -285,7 +283,7 @@ namespace UnityEngine.StandIn
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{(Object.IsAlive(mb) ? mb.name : "null")}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_owner = mb, m_root = routine, m_methodName = methodName };
+            var co = new Coroutine { m_owner = mb };
             co.m_stack.Push(routine);
             mb.m_coroutines.Add(co);
             s_coroutines.Add(co);
@@ -351,7 +349,6 @@ namespace UnityEngine.StandIn
             s_invokes.Add(new InvokeEntry { mb = mb, name = name, due = Time.s_time + Math.Max(0, time), repeat = repeat, frame = Time.s_frameCount });
         }
         internal static void CancelInvoke(MonoBehaviour mb, string name) => s_invokes.RemoveAll(e => ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_invokes.Any(e => ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
         static void RunInvokes()
         {
             foreach (var e in s_invokes.ToArray())
@@ -421,7 +418,7 @@ namespace UnityEngine.StandIn
                     mb.m_started = true;
                     var mi = Methods(mb.GetType())[(int)Msg.Start];
                     var r = Call(mb, mi);
-                    if (r is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) StartCoroutine(mb, e, "Start");
+                    if (r is IEnumerator e && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) StartCoroutine(mb, e);
                 }
             }
         }

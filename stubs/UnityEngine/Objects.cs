@@ -219,14 +219,14 @@ namespace UnityEngine
         [NonSerialized] internal bool m_awoken, m_onEnableCalled, m_started, m_startPending;
         [NonSerialized] internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var mi = Engine.FindMethod(GetType(), methodName);
             if (mi == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
             var e = (IEnumerator)mi.Invoke(this, mi.GetParameters().Length == 0 ? null : new[] { value });
-            return Engine.StartCoroutine(this, e, methodName);
+            return Engine.StartCoroutine(this, e);
         }
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
