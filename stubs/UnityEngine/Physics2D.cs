@@ -7,7 +7,6 @@ using UnityEngine.StandIn;
 namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-    public enum ForceMode2D { Force = 0, Impulse = 1 }
 
     public sealed class Rigidbody2D : Component
     {
@@ -15,22 +14,7 @@ namespace UnityEngine
         public float angularVelocity;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public bool simulated = true;
-        public float gravityScale = 1f, mass = 1f, drag, angularDrag = 0.05f;
         public bool freezeRotation;
-        internal Vector2? m_movePos; internal float? m_moveRot;
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
-        public void MovePosition(Vector2 p) => m_movePos = p;
-        public void MoveRotation(float angle) => m_moveRot = angle;
-        public void MoveRotation(Quaternion q) => m_moveRot = q.eulerAngles.z;
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
-        public void AddForce(Vector2 force, ForceMode2D mode)
-        {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
-            velocity += force / Math.Max(mass, 1e-4f) * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
-        }
-        public bool IsTouching(Collider2D c) => GetComponentsInChildren<Collider2D>().Any(m => Physics2DWorld.Touching(m, c));
     }
 
     public class Collider2D : Behaviour
@@ -41,25 +25,20 @@ namespace UnityEngine
         {
             get { for (var t = transform; t != null; t = t.m_parent) { var rb = t.gameObject.GetComponent<Rigidbody2D>(); if (rb != null) return rb; } return null; }
         }
-        public Bounds bounds => Physics2DWorld.GetBounds(this);
-        public bool OverlapPoint(Vector2 p) => Physics2DWorld.Contains(this, p);
-        public bool IsTouching(Collider2D other) => Physics2DWorld.Touching(this, other);
         internal override void EngineDisable() => Physics2DWorld.ColliderGone(this);
     }
     public sealed class CircleCollider2D : Collider2D { public float radius = 0.5f; }
-    public sealed class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; public float edgeRadius; public bool autoTiling; }
+    public sealed class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; public float edgeRadius; }
 
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
-        public bool enableCollision;
         public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
     public class AnchoredJoint2D : Joint2D
     {
         Vector2 m_connectedAnchor;
         public Vector2 anchor;
-        public bool autoConfigureConnectedAnchor = true;
         public Vector2 connectedAnchor { get => m_connectedAnchor; set { m_connectedAnchor = value; AnchorSet(); } }
         internal virtual void AnchorSet() { }
     }
@@ -67,7 +46,6 @@ namespace UnityEngine
     public sealed class DistanceJoint2D : AnchoredJoint2D
     {
         public float distance = 1f;
-        public bool autoConfigureDistance = true;
         public bool maxDistanceOnly;
         internal Vector2 ConnectedWorld() => connectedBody != null ? (Vector2)connectedBody.transform.TransformPoint(connectedAnchor) : connectedAnchor;
         internal Vector2 AnchorWorld() => transform.TransformPoint(anchor);
@@ -93,8 +71,6 @@ namespace UnityEngine.StandIn
             foreach (var rb in Engine.All<Rigidbody2D>())
             {
                 if (!Object.IsAlive(rb) || !rb.simulated || !rb.gameObject.activeInHierarchy) continue;
-                if (rb.m_movePos is Vector2 mp) { rb.position = mp; rb.m_movePos = null; }
-                if (rb.m_moveRot is float mr) { rb.rotation = mr; rb.m_moveRot = null; }
                 if (rb.bodyType == RigidbodyType2D.Static) continue;
                 var v = rb.velocity;
                 if (v.x != 0 || v.y != 0) { var p = rb.transform.position; rb.transform.position = new Vector3(p.x + v.x * dt, p.y + v.y * dt, p.z); }
@@ -217,21 +193,6 @@ namespace UnityEngine.StandIn
             if (sa.circle) return CircleBox(sa, sb);
             if (sb.circle) return CircleBox(sb, sa);
             return BoxBox(sa, sb);
-        }
-        internal static bool Contains(Collider2D c, Vector2 p)
-        {
-            if (!IsLive(c)) return false;
-            var s = Get(c);
-            if (s.circle) return (p - s.c).sqrMagnitude <= s.r * s.r;
-            var l = ToBox(s, p); return Math.Abs(l.x) <= s.he.x && Math.Abs(l.y) <= s.he.y;
-        }
-        internal static Bounds GetBounds(Collider2D c)
-        {
-            var s = Get(c); float z = c.transform.position.z;
-            if (s.circle) return new Bounds(new Vector3(s.c.x, s.c.y, z), new Vector3(s.r * 2, s.r * 2, 0));
-            var b = new Bounds(new Vector3(s.c.x, s.c.y, z), Vector3.zero);
-            foreach (var p in Corners(s)) b.Encapsulate(new Vector3(p.x, p.y, z));
-            return b;
         }
     }
 }
