@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI layout and scrolling (ScrollRect, LayoutGroup, GridLayoutGroup, ContentSizeFitter, CanvasScaler, Mask).
+// Stand-in for Unity's UnityEngine.UI layout and scrolling (ScrollRect, LayoutGroup, GridLayoutGroup).
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -13,15 +13,11 @@ namespace UnityEngine.UI
         private bool m_Dragging;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public Vector2 velocity { get; set; }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
             if (!IsActive()) return;
             m_Dragging = true;
-            velocity = Vector2.zero;
         }
 
         public virtual void OnDrag(PointerEventData eventData)
@@ -63,10 +59,6 @@ namespace UnityEngine.UI
 
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
-        public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
-        public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
 
         public override void SetLayout()
         {
@@ -131,29 +123,5 @@ namespace UnityEngine.UI
                 child.anchoredPosition = new Vector2(x, -y);
             }
         }
-    }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        [SerializeField] private FitMode m_HorizontalFit;
-        [SerializeField] private FitMode m_VerticalFit;
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
-        public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
-    }
-
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        [SerializeField] private ScaleMode m_UiScaleMode;
-        [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
-        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-    }
-
-    public class Mask : UIBehaviour
-    {
-        [SerializeField] private bool m_ShowMaskGraphic = true;
-        public bool showMaskGraphic { get { return m_ShowMaskGraphic; } set { m_ShowMaskGraphic = value; } }
     }
 }
