@@ -18,7 +18,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { m_text = text ?? ""; }
         public string text => m_text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_text);
         public override string ToString() => m_text;
     }
 
@@ -43,17 +42,6 @@ namespace UnityEngine
             if (asset is GameObject g2 && t.IsInterface) return g2.GetComponent(t);
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type t)
-        {
-            var dir = Path.Combine(StandIn.Host.ResourcesFolder, path ?? "");
-            if (!Directory.Exists(dir)) { var one = Load(path, t); return one != null ? new[] { one } : new Object[0]; }
-            return Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)).Replace('\\', '/'), t)).Where(o => o != null).ToArray();
-        }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object o) { }
 
         static string FindFile(string path)
         {
@@ -526,16 +514,9 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Prefs[key] = value;
-        public static void SetFloat(string key, float value) => Prefs[key] = value;
         public static void SetString(string key, string value) => Prefs[key] = value ?? "";
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => Prefs.Remove(key);
         public static void DeleteAll() => Prefs.Clear();
         public static void Save()
         {
