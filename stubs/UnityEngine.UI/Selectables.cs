@@ -32,7 +32,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
@@ -46,11 +46,9 @@ namespace UnityEngine.UI
             m_OnClick.Invoke();
             return true;
         }
-
-        public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
@@ -94,16 +92,6 @@ namespace UnityEngine.UI
             }
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
-
-        /// <summary>Player helper: a click. Flips isOn when active, enabled and interactable; returns whether it did.</summary>
-        public bool Press()
-        {
-            if (!IsActive() || !IsInteractable()) return false;
-            isOn = !isOn;
-            return true;
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
     }
 
     public class ToggleGroup : UIBehaviour
@@ -127,15 +115,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() { return Members().Exists(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return Members().FindAll(t => t.isOn); }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in Members()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            m_AllowSwitchOff = old;
-        }
 
         protected override void Start()
         {
@@ -159,12 +138,8 @@ namespace UnityEngine.UI
 
         public OnValidateInput onValidateInput;
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
-        public bool isFocused { get { return m_Focused; } }
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
-        public void SetTextWithoutNotify(string value) { SetText(value, false); }
 
         // As Unity: unchanged text does nothing; otherwise each char goes through onValidateInput and the limit applies.
         private void SetText(string value, bool sendCallback)
