@@ -15,11 +15,11 @@ namespace UnityEngine.EventSystems
     }
 
     public interface IEventSystemHandler { }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { }
+    public interface IPointerExitHandler : IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -28,10 +28,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         private EventSystem currentInputModule;
-        public bool used { get; private set; }
-        public void Use() { used = true; }
-        public void Reset() { used = false; }
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -41,18 +37,13 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
-        public bool dragging { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public int clickCount { get; set; }
     }
 
-    /// <summary>Holds the selected object; the player drives input itself through the handler interfaces.</summary>
+    /// <summary>The current event system; the player drives input itself through the handler interfaces.</summary>
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
         protected override void OnEnable() { if (current == null) current = this; }
         protected override void OnDisable() { if (current == this) current = null; }
     }
