@@ -5,27 +5,14 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour
     {
-        internal static Camera s_current;
-        float? m_aspect;
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public RenderTexture targetTexture;
-        public bool allowHDR, allowMSAA;
 
-        public float aspect { get => m_aspect ?? pixelWidth / (float)pixelHeight; set => m_aspect = value; }
-        public void ResetAspect() => m_aspect = null;
+        public float aspect => pixelWidth / (float)pixelHeight;
         public int pixelWidth => (int)(Screen.width * rect.width);
         public int pixelHeight => (int)(Screen.height * rect.height);
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight);
@@ -39,9 +26,6 @@ namespace UnityEngine
                 return cams.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cams.FirstOrDefault();
             }
         }
-        public static Camera current => s_current ?? main;
-        public static Camera[] allCameras => Engine.All<Camera>().Where(c => IsAlive(c) && c.isActiveAndEnabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         // camera space: x right, y up, z forward (distance in front of the camera)
         Vector3 ViewportToCamera(Vector3 v)
@@ -60,9 +44,6 @@ namespace UnityEngine
         public Vector3 ViewportToWorldPoint(Vector3 position) => transform.position + transform.rotation * ViewportToCamera(position);
         public Vector3 WorldToViewportPoint(Vector3 position) => CameraToViewport(Quaternion.Inverse(transform.rotation) * (position - transform.position));
         public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-        public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public void Render() { }
     }
 }

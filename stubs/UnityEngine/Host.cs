@@ -53,7 +53,6 @@ namespace UnityEngine.StandIn
             Resources.ClearCache();
             PlayerPrefs.Unload();
             AudioListener.volume = 1;
-            Camera.s_current = null;
             ErrorCount = 0;
             Application.targetFrameRate = -1;
         }
