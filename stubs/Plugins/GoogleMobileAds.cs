@@ -14,15 +14,6 @@ namespace GoogleMobileAds.Api
         /// <summary>Ads shown so far, as "rewarded", "interstitial" or "banner".</summary>
         public static readonly List<string> Shown = new List<string>();
 
-        /// <summary>Back to defaults: loading works, nothing loaded, nothing recorded.</summary>
-        public static void Reset()
-        {
-            LoadFails = false;
-            FailMessage = "No fill";
-            Shown.Clear();
-            RewardBasedVideoAd.Instance.loaded = false;
-        }
-
         internal static bool Load(object sender, string kind, AdRequest request, EventHandler<EventArgs> loaded, EventHandler<AdFailedToLoadEventArgs> failed)
         {
             if (LoadFails)
@@ -39,20 +30,17 @@ namespace GoogleMobileAds.Api
 
     public static class MobileAds
     {
-        public static bool Initialized { get; private set; }
-        public static void Initialize(string appId) { Initialized = true; Debug.Log("[Ads] MobileAds.Initialize " + appId); }
+        public static void Initialize(string appId) { Debug.Log("[Ads] MobileAds.Initialize " + appId); }
     }
 
     public class AdRequest
     {
         public Dictionary<string, string> Extras { get; } = new Dictionary<string, string>();
-        public List<string> TestDevices { get; } = new List<string>();
 
         public class Builder
         {
             private readonly AdRequest _request = new AdRequest();
             public Builder AddExtra(string key, string value) { _request.Extras[key] = value; return this; }
-            public Builder AddTestDevice(string deviceId) { _request.TestDevices.Add(deviceId); return this; }
             public AdRequest Build() => _request;
         }
     }
@@ -64,22 +52,7 @@ namespace GoogleMobileAds.Api
 
     public class CustomNativeEventArgs : EventArgs { }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
-
-    public class AdSize
-    {
-        public int Width { get; }
-        public int Height { get; }
-        public AdSize(int width, int height) { Width = width; Height = height; }
-        public static readonly AdSize Banner = new AdSize(320, 50);
-        public static readonly AdSize SmartBanner = new AdSize(-1, -2);
-    }
-
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+    public class Reward : EventArgs { }
 
     /// <summary>The rewarded video singleton: a loaded ad, when shown, opens, starts, rewards and closes at once.</summary>
     public class RewardBasedVideoAd
@@ -112,7 +85,7 @@ namespace GoogleMobileAds.Api
             Debug.Log("[Ads] rewarded video shown");
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -141,19 +114,12 @@ namespace GoogleMobileAds.Api
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
-
-        public void Destroy() { _loaded = false; }
     }
 
     public class BannerView
     {
-        private readonly string _adUnitId;
-        public AdSize Size { get; }
-        public AdPosition Position { get; }
         public bool Visible { get; private set; }
         public bool Loaded { get; private set; }
-
-        public BannerView(string adUnitId, AdSize adSize, AdPosition position) { _adUnitId = adUnitId; Size = adSize; Position = position; }
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -164,7 +130,7 @@ namespace GoogleMobileAds.Api
         /// <summary>A loaded banner shows itself, as the SDK's banners do.</summary>
         public void LoadAd(AdRequest request)
         {
-            Loaded = AdsStandIn.Load(this, "banner " + _adUnitId, request, OnAdLoaded, OnAdFailedToLoad);
+            Loaded = AdsStandIn.Load(this, "banner", request, OnAdLoaded, OnAdFailedToLoad);
             if (Loaded) Show();
         }
 
@@ -173,8 +139,5 @@ namespace GoogleMobileAds.Api
             if (!Visible) AdsStandIn.Shown.Add("banner");
             Visible = true;
         }
-
-        public void Hide() { Visible = false; }
-        public void Destroy() { Visible = false; Loaded = false; }
     }
 }
