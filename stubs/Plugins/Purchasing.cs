@@ -44,10 +44,10 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IPurchasingModule { }
     public interface IExtensionProvider { }
@@ -72,22 +72,18 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
+        public ProductDefinition(string id, string storeSpecificId) { this.id = id; this.storeSpecificId = storeSpecificId; }
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public bool enabled => true;
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string currencyCode, decimal localizedPrice)
         {
-            localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
+            localizedPriceString = priceString; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
         }
         public string localizedPriceString { get; }
-        public string localizedTitle { get; }
-        public string localizedDescription { get; }
         public string isoCurrencyCode { get; }
         public decimal localizedPrice { get; }
     }
@@ -100,7 +96,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase => true;
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
@@ -108,9 +103,7 @@ namespace UnityEngine.Purchasing
         private readonly Product[] _products;
         internal ProductCollection(Product[] products) { _products = products; }
         public Product[] all => _products;
-        public HashSet<Product> set => new HashSet<Product>(_products);
         public Product WithID(string id) => _products.FirstOrDefault(p => p.definition.id == id);
-        public Product WithStoreSpecificID(string id) => _products.FirstOrDefault(p => p.definition.storeSpecificId == id);
     }
 
     public class PurchaseEventArgs
@@ -132,7 +125,6 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public class ConfigurationBuilder
@@ -147,7 +139,7 @@ namespace UnityEngine.Purchasing
             if (storeIDs != null)
                 foreach (var kv in storeIDs) if (kv.Key == GooglePlay.Name) storeId = kv.Value;
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, storeId, type));
+            products.Add(new ProductDefinition(id, storeId));
             return this;
         }
     }
@@ -175,7 +167,7 @@ namespace UnityEngine.Purchasing
             string price = StoreStandIn.Currency == "USD" ? "$" + StoreStandIn.Price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
                 : StoreStandIn.Price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + StoreStandIn.Currency;
             products = new ProductCollection(definitions.Select(d =>
-                new Product(d, new ProductMetadata(price, d.id, d.id, StoreStandIn.Currency, StoreStandIn.Price))).ToArray());
+                new Product(d, new ProductMetadata(price, StoreStandIn.Currency, StoreStandIn.Price))).ToArray());
         }
 
         public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
@@ -196,8 +188,6 @@ namespace UnityEngine.Purchasing
             Debug.Log("[Store] purchase of " + product.definition.id + " paid, transaction " + product.transactionID);
             _listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
-
-        public void ConfirmPendingPurchase(Product product) { }
     }
 }
 
@@ -211,17 +201,13 @@ namespace UnityEngine.Purchasing.Security
 
     public interface IPurchaseReceipt
     {
-        string transactionID { get; }
         string productID { get; }
-        DateTime purchaseDate { get; }
     }
 
     public class GooglePlayReceipt : IPurchaseReceipt
     {
-        public GooglePlayReceipt(string productID, string transactionID, DateTime purchaseDate) { this.productID = productID; this.transactionID = transactionID; this.purchaseDate = purchaseDate; }
+        public GooglePlayReceipt(string productID) { this.productID = productID; }
         public string productID { get; }
-        public string transactionID { get; }
-        public DateTime purchaseDate { get; }
     }
 
     /// <summary>Generated key data in the real project; here opaque bytes that nothing decodes.</summary>
@@ -257,7 +243,7 @@ namespace UnityEngine.Purchasing.Security
                     throw new IAPSecurityException("Receipt not issued by the store");
                 if (p.GetProperty("packageName").GetString() != _appId)
                     throw new IAPSecurityException("Receipt for another app");
-                return new IPurchaseReceipt[] { new GooglePlayReceipt(p.GetProperty("productId").GetString(), tx, DateTime.Parse(p.GetProperty("purchaseTime").GetString(), null, System.Globalization.DateTimeStyles.RoundtripKind)) };
+                return new IPurchaseReceipt[] { new GooglePlayReceipt(p.GetProperty("productId").GetString()) };
             }
             catch (IAPSecurityException) { throw; }
             catch (Exception e) { throw new IAPSecurityException("Malformed receipt: " + e.Message); }
