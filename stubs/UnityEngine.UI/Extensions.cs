@@ -10,10 +10,6 @@ namespace UnityEngine.UI.Extensions
 
 namespace TMPro
 {
-    /// <summary>The scripts only import TMPro; this keeps the namespace and a text component.</summary>
-    public class TextMeshProUGUI : MaskableGraphic
-    {
-        [SerializeField] protected string m_text = string.Empty;
-        public string text { get { return m_text; } set { m_text = value ?? string.Empty; } }
-    }
+    /// <summary>The scripts only import TMPro; this keeps the namespace.</summary>
+    public class TextMeshProUGUI : MaskableGraphic { }
 }
