@@ -8,9 +8,8 @@ namespace GameAnalyticsSDK
     {
         /// <summary>Every call, one line each (for tests).</summary>
         public static readonly List<string> Sent = new List<string>();
-        public static bool Initialized { get; private set; }
 
-        public static void Initialize() { Initialized = true; Record("Initialize"); }
+        public static void Initialize() { Record("Initialize"); }
 
         public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01) =>
             Record("NewProgressionEvent " + progressionStatus + " " + progression01);

@@ -50,8 +50,6 @@ namespace DG.Tweening
             else { float t = elapsed / duration; _apply(t * (2f - t)); }
         }
 
-        public bool IsActive() => active;
-
         /// <summary>Jumps to the end value and runs OnComplete (as DOTween does).</summary>
         public void Complete()
         {
@@ -108,9 +106,6 @@ namespace DG.Tweening
     {
         private static readonly List<Tween> _tweens = new List<Tween>();
         private static DOTweenComponent _runner;
-
-        /// <summary>Tweens still running (for tests).</summary>
-        public static int TotalPlayingTweens() => _runner == null ? 0 : _tweens.Count;
 
         internal static void Add(Tween t)
         {

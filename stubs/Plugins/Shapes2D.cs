@@ -10,9 +10,7 @@ namespace Shapes2D
         public class UserProps
         {
             public float startAngle;
-            public float endAngle = 360f;
             public Color outlineColor = Color.black;
-            public Color fillColor = Color.white;
         }
 
         public UserProps settings = new UserProps();
