@@ -24,7 +24,7 @@ namespace Player
             var o = Console.Out;
             if (rest.Contains("extras")) { Scene.Extras(o); return 0; }
             Scene.Build();
-            o.WriteLine($"player: data {Path.GetFullPath(Host.DataFolder)}, server {Scene.ServerUrl}");
+            o.WriteLine($"player: data {Path.GetFullPath(Host.DataFolder)}, server {Scene.Get<string>(NetworkController.Instance, "_serverUrl")}");
             o.WriteLine(Usage);
             var cmd = new Commands(o);
             string line;
@@ -106,7 +106,7 @@ namespace Player
         T Pick<T>(string name, Func<T, bool> usable, string kind) where T : Component
         {
             var top = View.TopWindow();
-            var all = top ? Find<T>(name, new[] { top }) : new List<(string path, T c)>();
+            var all = Find<T>(name, View.OpenWindows().Where(w => w == top));
             if (all.Count == 0)
             {
                 var under = Find<T>(name, View.OpenWindows().Where(w => w != top));
