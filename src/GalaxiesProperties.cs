@@ -20,8 +20,9 @@ public class GalaxiesProperties : ScriptableObject {
     public Asteroid GetAsteroid() {
         int asteroidIndex = Random.Range(0, Asteroids.Length);
 
-        // The last index starts at 0, so a first roll of 0 is moved to 1.
-        if (asteroidIndex == _lastAsteroidIndex) {
+        // The last index starts at 0, so a first roll of 0 is moved to 1. A single entry has no
+        // neighbour and is always returned.
+        if (asteroidIndex == _lastAsteroidIndex && Asteroids.Length > 1) {
             if (asteroidIndex == 0) {
                 asteroidIndex++;
             } else if (asteroidIndex == Asteroids.Length - 1) {
@@ -45,7 +46,7 @@ public class GalaxiesProperties : ScriptableObject {
     public Pulsar GetPulsar() {
         int pulsarIndex = Random.Range(0, Pulsars.Length);
 
-        if (pulsarIndex == _lastPulsarIndex) {
+        if (pulsarIndex == _lastPulsarIndex && Pulsars.Length > 1) {
             if (pulsarIndex == 0) {
                 pulsarIndex++;
             } else if (pulsarIndex == Pulsars.Length - 1) {
@@ -69,7 +70,7 @@ public class GalaxiesProperties : ScriptableObject {
     public Sprite GetSatellite() {
         int satelliteIndex = Random.Range(0, Satellites.Length);
 
-        if (satelliteIndex == _lastSatelliteIndex) {
+        if (satelliteIndex == _lastSatelliteIndex && Satellites.Length > 1) {
             if (satelliteIndex == 0) {
                 satelliteIndex++;
             } else if (satelliteIndex == Satellites.Length - 1) {

@@ -227,6 +227,18 @@ public class RulesTests : IClassFixture<RulesFixture>
             for (int i = 1; i < picks[k].Count; i++) Assert.NotSame(picks[k][i - 1], picks[k][i]);
             Assert.All(all[k], x => Assert.Contains(x, picks[k])); // each entry still comes up
         }
+
+        // a single entry has no neighbour to move to: it comes up every time
+        var one = ScriptableObject.CreateInstance<GalaxiesProperties>();
+        one.Asteroids = new[] { g.Asteroids[0] };
+        one.Pulsars = new[] { g.Pulsars[0] };
+        one.Satellites = new[] { g.Satellites[0] };
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Same(g.Asteroids[0], one.GetAsteroid());
+            Assert.Same(g.Pulsars[0], one.GetPulsar());
+            Assert.Same(g.Satellites[0], one.GetSatellite());
+        }
     }
 
     [Fact]
