@@ -292,16 +292,16 @@ public class GalaxyBodyBase : UnityPoolObject
         for (int i = 0; i < _helpZones.Count; i++)
         {
             // Fades in up to 0.5 first. Only after reaching 0.45 does it react to the ship's
-            // angle.
+            // angle: the arc spans startAngle degrees counterclockwise from Direction.
             if (_helpZones[i].Renderer.color.a < 0.45f)
             {
                 _helpZones[i].Renderer.color = new Color(1, 1, 1, Mathf.Clamp(_helpZones[i].Renderer.color.a + 0.05f, 0, 0.5f));
             }
             else
             {
-                if (Vector2.SignedAngle(pos - transform.position, _helpZones[i].Direction) < _helpZones[i].Renderer.transform.rotation.z)
+                if (Vector2.SignedAngle(pos - transform.position, _helpZones[i].Direction) < 0)
                 {
-                    if (Vector2.Angle(pos - transform.position, _helpZones[i].Direction) < _helpZones[i].Renderer.transform.rotation.z + _helpZones[i].Shape.settings.startAngle)
+                    if (Vector2.Angle(pos - transform.position, _helpZones[i].Direction) < _helpZones[i].Shape.settings.startAngle)
                     {
                         _helpZones[i].Renderer.color = new Color(1, 1, 1, Mathf.Clamp(_helpZones[i].Renderer.color.a + 0.1f, 0.5f, 1f));
                         continue;
