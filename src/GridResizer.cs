@@ -27,6 +27,6 @@ public class GridResizer : MonoBehaviour
   private void RecalculateGridSize()
   {
     if (_grid)
-      _grid.cellSize = new Vector2((_rectTarget.rect.width - _grid.spacing.x) / _colomnsCount, (_rectTarget.rect.height - _grid.spacing.y) / _rowCount);
+      _grid.cellSize = new Vector2((_rectTarget.rect.width - _grid.spacing.x * (_colomnsCount - 1)) / _colomnsCount, (_rectTarget.rect.height - _grid.spacing.y * (_rowCount - 1)) / _rowCount);
   }
 }

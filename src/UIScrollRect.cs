@@ -34,7 +34,7 @@ public class UIScrollRect : UnityEngine.UI.ScrollRect, IPointerDownHandler, IPoi
         RectTransform rt = GetComponent<RectTransform>();
         // The cell size is computed so that ContentColomnsCount by ContentRowsCount cells fill the
         // view. For example, width 1000, spacing 20 and 2 columns give 490-wide cells.
-        Grid.cellSize = new Vector2((rt.rect.width - Grid.spacing.x) / ContentColomnsCount, (rt.rect.height - Grid.spacing.y) / ContentRowsCount);
+        Grid.cellSize = new Vector2((rt.rect.width - Grid.spacing.x * (ContentColomnsCount - 1)) / ContentColomnsCount, (rt.rect.height - Grid.spacing.y * (ContentRowsCount - 1)) / ContentRowsCount);
     }
 
     private void SetContentChilds()
