@@ -20,9 +20,9 @@ public class AdsManager : MonoBehaviour
     private static BannerView bannerView;
 
     /// <summary>
-    /// Holds the reward callbacks queued by ShowRewardedAd. It is invoked once and cleared only
-    /// when the reward event fires, so a closed ad without a reward leaves it in place for the next
-    /// reward.
+    /// Holds the reward callback of the last ShowRewardedAd. It is invoked once and cleared when
+    /// the reward event fires; a closed ad without a reward leaves it until the next show replaces
+    /// it, so an unearned reward is never granted.
     /// </summary>
     private static Action OnAdsFinished = null;
 
@@ -91,9 +91,9 @@ public class AdsManager : MonoBehaviour
         if (IsRewardedAdsReady())
         {
             Debug.Log("=== AdMob Rewarded Ads Play!");
-            // The callback is added before Show, because the reward event can fire as soon as the
+            // The callback is set before Show, because the reward event can fire as soon as the
             // ad plays.
-            OnAdsFinished += callback;
+            OnAdsFinished = callback;
             PlayerProfile.RewardedAdsCountShown++;
             _adMobRewardedAd.Show();
         }
@@ -162,7 +162,7 @@ public class AdsManager : MonoBehaviour
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {        
         Debug.Log("AdMob Video Rewarded");
-        // Clearing after the call means each reward runs the queued callbacks exactly once.
+        // Clearing after the call means each reward runs its callback exactly once.
         if (OnAdsFinished != null)
         {
             OnAdsFinished();
