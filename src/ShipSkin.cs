@@ -30,12 +30,13 @@ public class ShipSkin : MonoBehaviour
 
         if (!PlayerProfile.OpenShips.Contains(ship))
         {
-            // The array is sized on the first locked activation and reused afterwards. New buttons
-            // fill its slots without destroying the old ones.
+            // The array is sized on the first locked activation and reused afterwards. The buttons
+            // of an earlier activation are destroyed before new ones fill its slots.
             if (_unlockObjects == null)
             {
                 _unlockObjects = new OpenShipSkinBase[ResourcesHolder.GetShipsProperties().GetSkinProperty(_ship).UnlockMethods.Length];
             }
+            DestroyButtonsForOpenShip();
 
             for (int i = 0; i < _unlockObjects.Length; i++)
             {
