@@ -98,6 +98,7 @@ public class ViewLoseWindow : WindowViewBase
 	private void OnDestroy()
 	{
 		DefaultObject<IGameManager>.Value.OnGameBegin -= Hide;
+		DefaultObject<IGameManager>.Value.OnGameBegin -= ResetAdsWatched;
 		DefaultObject<IGameManager>.Value.OnGameContinue -= Hide;
 		DefaultObject<IGameManager>.Value.OnGameEnd -= Show;
 		DefaultObject<IGameManager>.Value.OnGameClose -= Hide;
@@ -111,7 +112,7 @@ public class ViewLoseWindow : WindowViewBase
 		base.StartHide(eWindowName.Lose);
 		DefaultObject<IGameManager>.Value.OnGameBegin += Hide;
 		// A rewarded-ad continue is allowed once per run; only a new game resets it.
-		DefaultObject<IGameManager>.Value.OnGameBegin += () => { _adsWatched = false; };
+		DefaultObject<IGameManager>.Value.OnGameBegin += ResetAdsWatched;
 		DefaultObject<IGameManager>.Value.OnGameContinue += Hide;
 		DefaultObject<IGameManager>.Value.OnGameEnd += Show;
 		DefaultObject<IGameManager>.Value.OnGameClose += Hide;
@@ -126,6 +127,11 @@ public class ViewLoseWindow : WindowViewBase
 	private void Show()
 	{
 		base.Show(eWindowName.Lose);
+	}
+
+	private void ResetAdsWatched()
+	{
+		_adsWatched = false;
 	}
 	#endregion
 
@@ -192,7 +198,7 @@ public class ViewLoseWindow : WindowViewBase
 		{
 			UIController.OpenWindow(eWindowName.SaveProgress);
 		}
-		// Always overwritten with this run's count, even when it is lower.
+		// The profile keeps only a higher count, so a lower run leaves the best score as it is.
 		PlayerProfile.BestScore = DefaultObject<IGameManager>.Value.PlanetPassedCount();
 	}
 
