@@ -123,7 +123,7 @@ public class Ship : MonoBehaviour
     else
       transform.position = (Vector2)galaxyBody.transform.position - (galaxyBody.transform.up.ToVector2().Rotate(-90).normalized * galaxyBody.CenterOrbit);
 
-    transform.rotation = Quaternion.Euler(-galaxyBody.transform.up);
+    transform.rotation = Quaternion.LookRotation(-Vector3.forward, -galaxyBody.transform.up);
     _rigidBody.velocity = (-galaxyBody.transform.up.ToVector2().normalized) * _speed;
 
     IncreaseFuel(_fuelMax);

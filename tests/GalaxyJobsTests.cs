@@ -12,6 +12,7 @@ public class GalaxyJobsTests
 {
     const string N = @"(-?[\d.]+)";
     static readonly Regex Ship = new Regex($@"^ship \S+ \({N},{N}\)(?: off-screen)? (\w+) heading \S+ velocity \({N},{N}\)", RegexOptions.Multiline);
+    static readonly Regex Booster = new Regex($@"^booster \S+ \({N},{N}\)$", RegexOptions.Multiline);
     static readonly Regex Body = new Regex($@"^(?:planet|asteroid|pulsar)\S* ?\S* \S+ \({N},{N}\)( off-screen)? gravity radius {N}(.*)$", RegexOptions.Multiline);
 
     static PlayerSession Start(out string data)
@@ -34,6 +35,12 @@ public class GalaxyJobsTests
             return false;
         }
         double x = D(s, 1), y = D(s, 2), vl = Math.Sqrt(D(s, 4) * D(s, 4) + D(s, 5) * D(s, 5)), ux = D(s, 4) / vl, uy = D(s, 5) / vl;
+        var booster = Booster.Match(screen);
+        if (booster.Success) // an autopilot booster on screen is aimed at first, its collider's radius the margin
+        {
+            double bx = D(booster, 1) - x, by = D(booster, 2) - y;
+            return bx * ux + by * uy > 0 && Math.Abs(bx * uy - by * ux) < 0.4;
+        }
         var next = Body.Matches(screen).Where(b => !b.Groups[5].Value.Contains("(ship's)") && !b.Groups[5].Value.Contains("(passed)"))
             .OrderBy(b => Math.Pow(D(b, 1) - x, 2) + Math.Pow(D(b, 2) - y, 2)).FirstOrDefault();
         if (next == null || next.Groups[3].Success)
