@@ -42,9 +42,9 @@ public class Asteroid : MonoBehaviour
         _shadow.transform.rotation = _graphics.transform.rotation;
 
         _collider.isTrigger = true;
-        // The collider is sized from the sprite bounds, so it has to be set after the sprite is
-        // picked.
-        _collider.size = _parent.bounds.size;
+        // The collider is sized from the sprite's local bounds (the transform scales it), so it
+        // has to be set after the sprite is picked.
+        _collider.size = _parent.sprite.bounds.size;
 
         gameObject.SetActive(true);
     }

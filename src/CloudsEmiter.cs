@@ -71,8 +71,8 @@ public class CloudsEmiter : MonoBehaviour
         if (_timerCurr <= 0)
         {
             SpawnParticle(transform.position, _distance, 100);
-            // Random jitter of ±0.05 s is added only when _useTimeOffset is false.
-            _timerCurr = _emisionTime + (_useTimeOffset ? 0 : Random.Range(-0.05f, 0.05f));
+            // Random jitter of ±0.05 s is added only when _useTimeOffset is true.
+            _timerCurr = _emisionTime + (_useTimeOffset ? Random.Range(-0.05f, 0.05f) : 0);
         }
 
         _timerCurr -= Time.deltaTime;

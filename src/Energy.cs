@@ -83,8 +83,10 @@ public class Energy : PickUpBase
     public override void Deactivate()
     {
         base.Deactivate();
-        // Clears the static reference so callers never get an energy that is back in the pool.
-        _lastSpawnedEnergy = null;
+        // Clears the static reference so callers never get an energy that is back in the pool; a
+        // newer energy that is still active stays referenced.
+        if (_lastSpawnedEnergy == this)
+            _lastSpawnedEnergy = null;
         UnityPoolManager.Instance.Push(ePoolObject.Energy, this);
     }
 }

@@ -72,6 +72,7 @@ public class GameSceneCamera : MonoBehaviour {
         DefaultObject<IGameManager>.Value.OnGameContinue -= FocusOff;
         DefaultObject<IGameManager>.Value.OnPreGameBegin -= GameBegin;
         DefaultObject<IGameManager>.Value.OnPreGameClose -= GameClose;
+        DefaultObject<IGameManager>.Value.OnPreGameContinue -= FocusOff;
 
         transform.DOComplete();
         GetComponent<Camera>().DOComplete();
@@ -292,6 +293,7 @@ public class GameSceneCamera : MonoBehaviour {
 
         StandardMove = true;
 
+        DefaultObject<IGameManager>.Value.OnPreGameContinue -= FocusOff;
         _zoom = false;
         _isFollowTarget = false;
 

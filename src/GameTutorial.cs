@@ -61,6 +61,7 @@ public class GameTutorial : MonoBehaviour
         DefaultObject<IGameManager>.Value.OnGameClose -= ClearSpawnObjects;
 
         GameSceneCamera.OnMovementComplete -= CheckSpawnObjects;
+        onUpdate = null;
     }
 
     private void GenerateRandomEvents(int planetsPassed)

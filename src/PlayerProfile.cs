@@ -622,10 +622,10 @@ public static class PlayerProfile
 
 		_openShips.OpenShips.Add(ship);
 
-		NetworkController.Instance.SendOpenedShipStatistics(ship);
-
 		PlayerPrefs.SetString("OpenShips", JsonUtility.ToJson(_openShips));
 		PlayerPrefs.Save();
+
+		NetworkController.Instance.SendOpenedShipStatistics(ship);
 
 		OnShipOpened();
 	}

@@ -270,8 +270,8 @@ public class ViewGameWindow : WindowViewBase
 			var r = new Vector2(Random.Range(0.1f, 0.9f), Random.Range(0.4f, 0.9f));
             var toPos = (Vector2)DefaultObject<GameSceneCamera>.Value.Camera.ViewportToWorldPoint(r);
 			
-			// Random.Range(int, int) excludes the maximum, so the jump power is only -1.5 or 0.
-			s.DOJump(toPos, 1.5f * Random.Range(-1, 1), 1, 1f)
+			// The jump power is anywhere from -1.5 to 1.5, so the stars arc to either side.
+			s.DOJump(toPos, 1.5f * Random.Range(-1f, 1f), 1, 1f)
 				.OnComplete(() =>
 				{
 					s.DOMove(s.position, Random.Range(0.5f, 1f)).OnComplete(() =>
