@@ -35,11 +35,16 @@ public class GalaxyJobsTests
             return false;
         }
         double x = D(s, 1), y = D(s, 2), vl = Math.Sqrt(D(s, 4) * D(s, 4) + D(s, 5) * D(s, 5)), ux = D(s, 4) / vl, uy = D(s, 5) / vl;
+        // ahead of the ship, its velocity line passing the point closer than margin
+        bool Toward(Match m, double margin)
+        {
+            double dx = D(m, 1) - x, dy = D(m, 2) - y;
+            return dx * ux + dy * uy > 0 && Math.Abs(dx * uy - dy * ux) < margin;
+        }
         var booster = Booster.Match(screen);
         if (booster.Success) // an autopilot booster on screen is aimed at first, its collider's radius the margin
         {
-            double bx = D(booster, 1) - x, by = D(booster, 2) - y;
-            return bx * ux + by * uy > 0 && Math.Abs(bx * uy - by * ux) < 0.4;
+            return Toward(booster, 0.4);
         }
         var next = Body.Matches(screen).Where(b => !b.Groups[5].Value.Contains("(ship's)") && !b.Groups[5].Value.Contains("(passed)"))
             .OrderBy(b => Math.Pow(D(b, 1) - x, 2) + Math.Pow(D(b, 2) - y, 2)).FirstOrDefault();
@@ -47,8 +52,7 @@ public class GalaxyJobsTests
         {
             return false;
         }
-        double dx = D(next, 1) - x, dy = D(next, 2) - y;
-        return dx * ux + dy * uy > 0 && Math.Abs(dx * uy - dy * ux) < 0.4 * D(next, 4);
+        return Toward(next, 0.4 * D(next, 4));
     }
 
     /// <summary>
