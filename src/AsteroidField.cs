@@ -33,15 +33,15 @@ public class AsteroidField : MonoBehaviour
     /// <summary>
     /// Throws if SpawnAsteroidField has not been called yet, since _asteroidField is still null.
     /// </summary>
-    public static void Enable(Vector2 carPos, Vector2 carDir)
+    public static void Enable(Vector2 shipPos, Vector2 shipDir)
     {
-        _asteroidField.Replace(carPos, carDir);
+        _asteroidField.Replace(shipPos, shipDir);
     }
 
     private void Awake()
     {
-        DefaultObject<IGameManager>.Value.OnGameClose += DestroyField;
-        DefaultObject<IGameManager>.Value.OnGameContinue += DestroyField;
+        DefaultObject<IGameManager>.Value.OnGameClose += HideField;
+        DefaultObject<IGameManager>.Value.OnGameContinue += HideField;
     }
 
     /// <summary>
@@ -54,8 +54,8 @@ public class AsteroidField : MonoBehaviour
 
     private void OnDestroy()
     {
-        DefaultObject<IGameManager>.Value.OnGameClose -= DestroyField;
-        DefaultObject<IGameManager>.Value.OnGameContinue -= DestroyField;
+        DefaultObject<IGameManager>.Value.OnGameClose -= HideField;
+        DefaultObject<IGameManager>.Value.OnGameContinue -= HideField;
     }
 
     private void Init()
@@ -70,13 +70,13 @@ public class AsteroidField : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    private void Replace(Vector2 carPos, Vector2 carDir)
+    private void Replace(Vector2 shipPos, Vector2 shipDir)
     {
         // Orientation is set before position so the field's right axis matches the travel
         // direction.
-        transform.right = carDir;
-        // Places the field one screen height ahead of the car along its heading.
-        transform.position = carPos + carDir.normalized * _fieldHeight;
+        transform.right = shipDir;
+        // Places the field one screen height ahead of the ship along its heading.
+        transform.position = shipPos + shipDir.normalized * _fieldHeight;
         gameObject.SetActive(true);
     }
 
@@ -123,7 +123,7 @@ public class AsteroidField : MonoBehaviour
     /// <summary>
     /// Only hides the field; the singleton and its asteroids are kept for reuse.
     /// </summary>
-    private void DestroyField()
+    private void HideField()
     {
         gameObject.SetActive(false);
     }

@@ -55,10 +55,10 @@ public class AutoPilotBooster : BoosterBase
 
     public override void OnUpdate(float deltaTime)
     {
-        Do();
+        UpdateAutoPilot();
     }
 
-    private void Do()
+    private void UpdateAutoPilot()
     {
         if (_target == null)
             return;
@@ -79,10 +79,10 @@ public class AutoPilotBooster : BoosterBase
         
         var dir1 = (nextPlanet.transform.position.ToVector2() - _target.transform.position.ToVector2()).Rotate(angle);
         var dir2 = (nextPlanet.transform.position.ToVector2() - _target.transform.position.ToVector2()).Rotate(-angle);
-        var b1 = Vector2.SignedAngle(_targetRigidBody.velocity, dir1);
-        var b2 = Vector2.SignedAngle(_targetRigidBody.velocity, dir2);
+        var signedAngle1 = Vector2.SignedAngle(_targetRigidBody.velocity, dir1);
+        var signedAngle2 = Vector2.SignedAngle(_targetRigidBody.velocity, dir2);
 
-        if (b1 > 0 && b2 < 0f)
+        if (signedAngle1 > 0 && signedAngle2 < 0f)
         {
             _target.DetachFromPlanetWithSound();
         }

@@ -31,10 +31,10 @@ public class BonusShip : MonoBehaviour
 
     private float _rotateAroundAngle;
 
-    private Vector3 startRotatePos;
+    private Vector3 _prevDirToPlanet;
 
     private float _spawnStarTimer;
-    private float _spawnStarOffset = 0.4f;
+    private float _spawnStarInterval = 0.4f;
 
     /// <summary>
     /// Seconds a ship may fly out of orbit before it destroys itself.
@@ -160,7 +160,7 @@ public class BonusShip : MonoBehaviour
     private void TrySpawnStar()
     {
         _spawnStarTimer += Time.deltaTime;
-        if(_spawnStarTimer >= _spawnStarOffset)
+        if(_spawnStarTimer >= _spawnStarInterval)
         {
             _spawnStarTimer = 0f;
             _currGalaxyBody.SpawnDefaultStar(transform.position);
@@ -171,8 +171,8 @@ public class BonusShip : MonoBehaviour
     {
         // Accumulates the angle swept around the planet; 720 degrees spawns stars, past 1800 the
         // ship is told to leave.
-        _rotateAroundAngle += Vector3.Angle(startRotatePos, _currGalaxyBody.transform.position - transform.position);
-        startRotatePos = _currGalaxyBody.transform.position - transform.position;
+        _rotateAroundAngle += Vector3.Angle(_prevDirToPlanet, _currGalaxyBody.transform.position - transform.position);
+        _prevDirToPlanet = _currGalaxyBody.transform.position - transform.position;
         
         if(_rotateAroundAngle / 360f < 2f)
         {
@@ -197,7 +197,7 @@ public class BonusShip : MonoBehaviour
         {
             ShipState = eShipState.InOrbitWithGravity;
             _rotateAroundAngle = 0f;
-            startRotatePos = _currGalaxyBody.transform.position - transform.position;
+            _prevDirToPlanet = _currGalaxyBody.transform.position - transform.position;
             _distJoint.enabled = true;
             // The joint anchors to the planet's position at attach time, not to the moving planet.
             _distJoint.connectedAnchor = _currGalaxyBody.transform.position;
@@ -241,12 +241,12 @@ public class BonusShip : MonoBehaviour
 
         var dir1 = (_nextGalaxyBody.transform.position.ToVector2() - this.transform.position.ToVector2()).Rotate(angle);
         var dir2 = (_nextGalaxyBody.transform.position.ToVector2() - this.transform.position.ToVector2()).Rotate(-angle);
-        var b1 = Vector2.SignedAngle(this._rigidBody.velocity, dir1);
-        var b2 = Vector2.SignedAngle(this._rigidBody.velocity, dir2);
+        var signedAngle1 = Vector2.SignedAngle(this._rigidBody.velocity, dir1);
+        var signedAngle2 = Vector2.SignedAngle(this._rigidBody.velocity, dir2);
 
         // Detaches only when the velocity lies between the two cone edges, i.e. points at the next
         // planet.
-        if (b1 > 0 && b2 < 0f)
+        if (signedAngle1 > 0 && signedAngle2 < 0f)
         {
             DetachFromPlanet();
         }
@@ -288,20 +288,20 @@ public class BonusShip : MonoBehaviour
 
             var dir1 = (_currGalaxyBody.transform.position.ToVector2() - this.transform.position.ToVector2()).Rotate(angle);
             var dir2 = (_currGalaxyBody.transform.position.ToVector2() - this.transform.position.ToVector2()).Rotate(-angle);
-            var b1 = Vector2.SignedAngle((Vector2)this.transform.up, dir1);
-            var b2 = Vector2.SignedAngle((Vector2)this.transform.up, dir2);
+            var signedAngle1 = Vector2.SignedAngle((Vector2)this.transform.up, dir1);
+            var signedAngle2 = Vector2.SignedAngle((Vector2)this.transform.up, dir2);
 
             // If the heading is within the cone around CenterOrbit, velocity is turned towards the
             // nearer cone edge so the ship enters a tangent path.
-            if (b1 > 0 && b2 < 0f)
+            if (signedAngle1 > 0 && signedAngle2 < 0f)
             {
-                if (Mathf.Abs(b1) < Mathf.Abs(b2))
+                if (Mathf.Abs(signedAngle1) < Mathf.Abs(signedAngle2))
                 {
-                    _rigidBody.velocity = _rigidBody.velocity.Rotate(b1);
+                    _rigidBody.velocity = _rigidBody.velocity.Rotate(signedAngle1);
                 }
                 else
                 {
-                    _rigidBody.velocity = _rigidBody.velocity.Rotate(b2);
+                    _rigidBody.velocity = _rigidBody.velocity.Rotate(signedAngle2);
                 }
             }
 

@@ -24,14 +24,14 @@ public static class Extensions {
     /// Runs eagerly and returns the source for chaining. Chaining on a lazy source enumerates it
     /// again.
     /// </summary>
-    public static IEnumerable<T> ForEach<T>(this IEnumerable<T> @this, Action<T> predicate) {
+    public static IEnumerable<T> ForEach<T>(this IEnumerable<T> @this, Action<T> action) {
         foreach (var thing in @this)
-            predicate(thing);
+            action(thing);
         return @this;
     }
-    public static IEnumerable<T> ForEach<T>(this IEnumerable<T> @this, Action<T> predicate, Action onComplete) {
+    public static IEnumerable<T> ForEach<T>(this IEnumerable<T> @this, Action<T> action, Action onComplete) {
         foreach (var thing in @this)
-            predicate(thing);
+            action(thing);
 
         onComplete();
         return @this;
@@ -39,21 +39,21 @@ public static class Extensions {
     /// <summary>
     /// indexMax is inclusive: 2 acts on items 0, 1 and 2. The whole sequence is still walked.
     /// </summary>
-    public static IEnumerable<T> For<T>(this IEnumerable<T> @this, int indexMax, Action<T> predicate) {
+    public static IEnumerable<T> For<T>(this IEnumerable<T> @this, int indexMax, Action<T> action) {
         int i = 0;
         foreach (var thing in @this) {
             if (i <= indexMax) {
-                predicate(thing);
+                action(thing);
             }
             i++;
         }
         return @this;
     }
-    public static IEnumerable<T> For<T>(this IEnumerable<T> @this, int indexMax, Action<T, int> predicate) {
+    public static IEnumerable<T> For<T>(this IEnumerable<T> @this, int indexMax, Action<T, int> action) {
         int i = 0;
         foreach (var thing in @this) {
             if (i <= indexMax) {
-                predicate(thing, i);
+                action(thing, i);
             }
             i++;
         }

@@ -320,64 +320,64 @@ public class GalaxyBodyBase : UnityPoolObject
     public void DrawHelpZone(GalaxyBodyBase target, float innerCoef = 1f, float outerCoef = 1f)
     {
         // The ship's orbit direction decides which side the tangents are taken on.
-        bool dir = DefaultObject<Ship>.Value.ClockwiseDir;
-        int d = dir ? 1 : -1;
+        bool clockwiseDir = DefaultObject<Ship>.Value.ClockwiseDir;
+        int dirSign = clockwiseDir ? 1 : -1;
         
         float dist = Vector2.Distance(transform.position, target.transform.position);
-        Vector2 tg = target.transform.position.ToVector2() - transform.position.ToVector2();
+        Vector2 toTarget = target.transform.position.ToVector2() - transform.position.ToVector2();
 
-        Vector2 innerTangent1 = GetInnerTangent(BodyRadius, target.GravityRadius * innerCoef, dist, d, tg);
+        Vector2 innerTangent1 = GetInnerTangent(BodyRadius, target.GravityRadius * innerCoef, dist, dirSign, toTarget);
         // The second tangent pairs this gravity radius with the target's body radius, unlike the
         // outer pair.
-        Vector2 innerTangent2 = GetInnerTangent(GravityRadius, target.BodyRadius * innerCoef, dist, d, tg);
+        Vector2 innerTangent2 = GetInnerTangent(GravityRadius, target.BodyRadius * innerCoef, dist, dirSign, toTarget);
         Vector2 resultInnerTangent = Vector2.Lerp(innerTangent1, innerTangent2, 0.5f);
         
-        Vector2 outerTangent1 = GetOuterTangent(BodyRadius, target.GravityRadius * outerCoef, dist, d, tg);
-        Vector2 outerTangent2 = GetOuterTangent(GravityRadius, target.GravityRadius * outerCoef, dist, d, tg);
+        Vector2 outerTangent1 = GetOuterTangent(BodyRadius, target.GravityRadius * outerCoef, dist, dirSign, toTarget);
+        Vector2 outerTangent2 = GetOuterTangent(GravityRadius, target.GravityRadius * outerCoef, dist, dirSign, toTarget);
         Vector2 resultOuterTangent = Vector2.Lerp(outerTangent1, outerTangent2, 0.5f);
 
-        AddNewHelpZone(resultInnerTangent, resultOuterTangent, dir, Color.white);
+        AddNewHelpZone(resultInnerTangent, resultOuterTangent, clockwiseDir, Color.white);
     }
 
     public void DrawTutorialHelpZone(Vector3 targetPos, float targetRadius, float innerCoef = 1f, float outerCoef = 1f)
     {
-        bool dir = DefaultObject<Ship>.Value.ClockwiseDir;
-        int d = dir ? 1 : -1;
+        bool clockwiseDir = DefaultObject<Ship>.Value.ClockwiseDir;
+        int dirSign = clockwiseDir ? 1 : -1;
         
         float dist = Vector2.Distance(transform.position, targetPos);
-        Vector2 tg = targetPos.ToVector2() - transform.position.ToVector2();
+        Vector2 toTarget = targetPos.ToVector2() - transform.position.ToVector2();
 
-        Vector2 innerTangent1 = GetInnerTangent(BodyRadius, targetRadius * innerCoef, dist, d, tg);
-        Vector2 innerTangent2 = GetInnerTangent(GravityRadius, targetRadius * innerCoef, dist, d, tg);
+        Vector2 innerTangent1 = GetInnerTangent(BodyRadius, targetRadius * innerCoef, dist, dirSign, toTarget);
+        Vector2 innerTangent2 = GetInnerTangent(GravityRadius, targetRadius * innerCoef, dist, dirSign, toTarget);
         Vector2 resultInnerTangent = Vector2.Lerp(innerTangent1, innerTangent2, 0.5f);
         
-        Vector2 outerTangent1 = GetOuterTangent(BodyRadius, targetRadius * outerCoef, dist, d, tg);
-        Vector2 outerTangent2 = GetOuterTangent(GravityRadius, targetRadius * outerCoef, dist, d, tg);
+        Vector2 outerTangent1 = GetOuterTangent(BodyRadius, targetRadius * outerCoef, dist, dirSign, toTarget);
+        Vector2 outerTangent2 = GetOuterTangent(GravityRadius, targetRadius * outerCoef, dist, dirSign, toTarget);
         Vector2 resultOuterTangent = Vector2.Lerp(outerTangent1, outerTangent2, 0.5f);
 
-        AddNewHelpZone(resultInnerTangent, resultOuterTangent, dir, Color.white);
+        AddNewHelpZone(resultInnerTangent, resultOuterTangent, clockwiseDir, Color.white);
     }
 
-    Vector2 GetInnerTangent(float radius, float targetRadius, float dist, int dir, Vector2 rotateVec)
+    Vector2 GetInnerTangent(float radius, float targetRadius, float dist, int dirSign, Vector2 toTarget)
     {
         // Angle in degrees off the centre line for an internal tangent. The ratio is clamped so
         // overlapping circles give 0° instead of NaN.
-        float a = 180f * Mathf.Acos(Mathf.Clamp((radius + targetRadius) / dist, -1f, 1f)) / Mathf.PI;
-        return transform.position.ToVector2() + (rotateVec.Rotate(dir * a)).normalized * radius;
+        float angle = 180f * Mathf.Acos(Mathf.Clamp((radius + targetRadius) / dist, -1f, 1f)) / Mathf.PI;
+        return transform.position.ToVector2() + (toTarget.Rotate(dirSign * angle)).normalized * radius;
     }
     
-    Vector2 GetOuterTangent(float radius, float targetRadius, float dist, int dir, Vector2 rotateVec)
+    Vector2 GetOuterTangent(float radius, float targetRadius, float dist, int dirSign, Vector2 toTarget)
     {
         // Not clamped: if the radius difference exceeds dist, Acos returns NaN.
-        float a = 180f * Mathf.Acos(Mathf.Abs(radius - targetRadius) / dist) / Mathf.PI;
+        float angle = 180f * Mathf.Acos(Mathf.Abs(radius - targetRadius) / dist) / Mathf.PI;
 
         // When the target is larger, the tangent point lies on the far side, so the supplement is
         // used.
         if (radius < targetRadius)
         {
-            a = 180f - a;
+            angle = 180f - angle;
         }
-        return transform.position.ToVector2() + (rotateVec.Rotate(dir * a)).normalized * radius;
+        return transform.position.ToVector2() + (toTarget.Rotate(dirSign * angle)).normalized * radius;
     }
 
     /// <summary>

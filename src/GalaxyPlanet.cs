@@ -90,18 +90,18 @@ public class GalaxyPlanet: GalaxyBodyBase
             return;
         }
         
-        List<eShipName> _shipsCanSpawn = ResourcesHolder.GetShipsProperties().GetShipsUnlockByItems();
+        List<eShipName> shipsCanSpawn = ResourcesHolder.GetShipsProperties().GetShipsUnlockByItems();
         // Iterates in reverse so RemoveAt does not skip entries. Ships whose item count is already
         // met are dropped.
-        for (int i = _shipsCanSpawn.Count - 1; i >= 0; i--)
+        for (int i = shipsCanSpawn.Count - 1; i >= 0; i--)
         {
-            if (PlayerProfile.GetCollectedShipItems(_shipsCanSpawn[i]) >= ResourcesHolder.GetShipsProperties()
-                    .GetUnlockSkinPropertyByMethod(_shipsCanSpawn[i], eShipSkinOpenMethod.ShipItems).UnlockCount)
+            if (PlayerProfile.GetCollectedShipItems(shipsCanSpawn[i]) >= ResourcesHolder.GetShipsProperties()
+                    .GetUnlockSkinPropertyByMethod(shipsCanSpawn[i], eShipSkinOpenMethod.ShipItems).UnlockCount)
             {
-                _shipsCanSpawn.RemoveAt(i);
+                shipsCanSpawn.RemoveAt(i);
             }
         }
-        if (_shipsCanSpawn.Count == 0)
+        if (shipsCanSpawn.Count == 0)
         {
             return;
         }
@@ -109,8 +109,8 @@ public class GalaxyPlanet: GalaxyBodyBase
         // The index counts over all of _stars, assuming active stars come first. This holds right
         // after spawning, because they are reused from the front.
         int spawnStarIndex = Random.Range(0, ActiveStarsCount);
-        eShipName shipName = _shipsCanSpawn[Random.Range(0, _shipsCanSpawn.Count)];
-        ShipItem shipItem = ResourcesHolder.GetGameItem<ShipItem>($"ShipItems/{shipName }ShipItem", 
+        eShipName shipName = shipsCanSpawn[Random.Range(0, shipsCanSpawn.Count)];
+        ShipItem shipItem = ResourcesHolder.GetGameItem<ShipItem>($"ShipItems/{shipName}ShipItem", 
                 _stars[spawnStarIndex].transform.position,
                 _stars[spawnStarIndex].transform.rotation, transform)
             .Init(shipName);

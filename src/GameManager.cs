@@ -50,7 +50,7 @@ public class GameManager : MonoBehaviour, IGameManager {
 
         DefaultObject<IGameManager>.Value = this;
 
-        gameState[GameState.Initial, GameEvent.Init, GameState.GameLoaded].OnChange = (from, thr, to) => { OnGameLoaded(); };
+        gameState[GameState.Initial, GameEvent.Init, GameState.GameLoaded].OnChange = (from, through, to) => { OnGameLoaded(); };
         gameState[GameState.GameLoaded, GameEvent.GameBegin, GameState.GameInProgress].OnChange = (from, throught, to) => { OnGameBegin(); };
         gameState[GameState.GameInProgress, GameEvent.GameEnd, GameState.GameEnd].OnChange = (from, throught, to) => { OnGameEnd(); };
         gameState[GameState.GameEnd, GameEvent.GameContinue, GameState.GameInProgress].OnChange = (from, throught, to) => { OnGameContinue(); };

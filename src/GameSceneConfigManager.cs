@@ -54,7 +54,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
     /// spot sitting midway between the body's collider edge and its gravity radius. Needs at least
     /// one body and a ship with a Rigidbody2D.
     /// </summary>
-    private Vector3 getPositionForMoneyDropOutsideOrbit() {
+    private Vector3 GetPickUpPositionOutsideOrbit() {
         int last = _galaxyBodies.Count - 1;
         Vector3 leftPoint;
         var firstBodyPos = _galaxyBodies[0].transform.position;
@@ -103,13 +103,13 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
             Destroy(_lastScoreGO.gameObject);
         // Steps left before the radius decay; this goes negative once more planets are passed than
         // StepsToRadiusDecay.
-        int totalRadiusStepsForAsteroidField = GalaxyController.GetCurrentGalaxy.StepsToRadiusDecay - DefaultObject<IGameManager>.Value.PlanetPassedCount();
+        int stepsToDecay = GalaxyController.GetCurrentGalaxy.StepsToRadiusDecay - DefaultObject<IGameManager>.Value.PlanetPassedCount();
         var generator = new PlanetSizesGenerator();
         float generatedBodyRadiusScale;
         float generatedGravityRadius;
         switch (_galaxyBodies.Count) {
             case 0:
-                generator.SizesRandom(totalRadiusStepsForAsteroidField, 0.25f, 0.25f,0,0, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
+                generator.SizesRandom(stepsToDecay, 0.25f, 0.25f,0,0, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
                 var position = _camera.ViewportToWorldPoint(Vector3.right * 0.5f);
                 position.z = 0;
                 // Lifts the first planet by its own gravity radius so its orbit starts at the
@@ -127,7 +127,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
                 CreateNewGalaxyBodyState(false);
                 break;
             case 1:
-                generator.SizesRandom(totalRadiusStepsForAsteroidField, 0.25f, 0.25f,_galaxyBodies[0].BodyScale, _galaxyBodies[0].GravityRadius, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
+                generator.SizesRandom(stepsToDecay, 0.25f, 0.25f,_galaxyBodies[0].BodyScale, _galaxyBodies[0].GravityRadius, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
                 ChoosePositionAndSetupPlanet(generatedGravityRadius, generatedBodyRadiusScale, false);
                 DrawHelpZone();
                 break;
@@ -135,7 +135,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
                 // Deactivate before RemoveAt, while index 0 still points at the old planet.
                 _galaxyBodies[0].Deactivate();
                 _galaxyBodies.RemoveAt(0);
-                generator.SizesRandom(totalRadiusStepsForAsteroidField, 0.25f, 0.25f,_galaxyBodies[_galaxyBodies.Count - 1].BodyScale, _galaxyBodies[_galaxyBodies.Count - 1].GravityRadius, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
+                generator.SizesRandom(stepsToDecay, 0.25f, 0.25f,_galaxyBodies[_galaxyBodies.Count - 1].BodyScale, _galaxyBodies[_galaxyBodies.Count - 1].GravityRadius, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
                 ChoosePositionAndSetupPlanet(generatedGravityRadius, generatedBodyRadiusScale);
                 DrawHelpZone();
                 break;
@@ -144,7 +144,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
                 _galaxyBodies.Where(u => u != currentGalaxyBody)
                     .ForEach(u => u.Deactivate());
                 _galaxyBodies.RemoveAll(u => u != currentGalaxyBody);
-                generator.SizesRandom(totalRadiusStepsForAsteroidField, 0.25f, 0.25f, _galaxyBodies[_galaxyBodies.Count - 1].BodyScale, _galaxyBodies[_galaxyBodies.Count - 1].GravityRadius, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
+                generator.SizesRandom(stepsToDecay, 0.25f, 0.25f, _galaxyBodies[_galaxyBodies.Count - 1].BodyScale, _galaxyBodies[_galaxyBodies.Count - 1].GravityRadius, _camera.orthographicSize * _camera.aspect, out generatedBodyRadiusScale, out generatedGravityRadius);
                 ChoosePositionAndSetupPlanet(generatedGravityRadius, generatedBodyRadiusScale);
                 DrawHelpZone();
                 break;
@@ -289,18 +289,18 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
             
             // Converts that world point into the pivot's local space by moving the camera there
             // briefly and then putting it back.
-            var tLocal = _camera.transform.localPosition;
+            var savedLocalPos = _camera.transform.localPosition;
             _camera.transform.position = cd.usedPosition;
-            var res = _camera.transform.localPosition;
-            _camera.transform.localPosition = tLocal;
+            var targetLocalPos = _camera.transform.localPosition;
+            _camera.transform.localPosition = savedLocalPos;
             
             DefaultObject<GameSceneCamera>.Value.TargetPos = _galaxyBodies[0].transform.position - 10 * Vector3.forward;
             DefaultObject<GameSceneCamera>.Value.LookatStart = DefaultObject<GameSceneCamera>.Value.TargetPos;
             DefaultObject<GameSceneCamera>.Value.LookatEnd = DefaultObject<GameSceneCamera>.Value.TargetPos + cameraUpDirInPlane;
-            DefaultObject<GameSceneCamera>.Value.TargetLocalCameraPos = res;
+            DefaultObject<GameSceneCamera>.Value.TargetLocalCameraPos = targetLocalPos;
             
             // The local offset is flattened to 2D, which drops the z of the camera.
-            _camera.transform.localPosition = res.ToVector2();
+            _camera.transform.localPosition = targetLocalPos.ToVector2();
         }
         _camera.transform.parent.position = DefaultObject<GameSceneCamera>.Value.TargetPos; 
         _camera.transform.parent.up = DefaultObject<GameSceneCamera>.Value.LookatEnd - DefaultObject<GameSceneCamera>.Value.LookatStart;
@@ -443,12 +443,12 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
     
     private void SpawnAutoPilotBooster() {
         UnityPoolManager.Instance.Pop<ViewBoosters>(eBooster.AutoPilot, "GameItems/Boosters/AutoPilotBooster")
-                        .Init(getPositionForMoneyDropOutsideOrbit(), GetLastGalaxyBody().transform.rotation, transform);
+                        .Init(GetPickUpPositionOutsideOrbit(), GetLastGalaxyBody().transform.rotation, transform);
     }
 
     private void SpawnEnergy() {
         UnityPoolManager.Instance.Pop<Energy>(ePoolObject.Energy, "GameItems/Energy")
-                        .Init(getPositionForMoneyDropOutsideOrbit(), _camera.transform.rotation, transform);
+                        .Init(GetPickUpPositionOutsideOrbit(), _camera.transform.rotation, transform);
     }
     
     private void Awake() {

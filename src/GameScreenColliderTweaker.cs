@@ -30,10 +30,10 @@ public class GameScreenColliderTweaker : MonoBehaviour
             var bounds = new Bounds();
             edgeCollider.isTrigger = true;
             bounds.center = cam.ViewportToWorldPoint(edge.edgeVector);
-            Vector3[] cross = new Vector3[] { Vector3.zero, Vector3.up, Vector3.right, Vector3.up + Vector3.right };
-            foreach (Vector3 s in cross)
+            Vector3[] viewportCorners = new Vector3[] { Vector3.zero, Vector3.up, Vector3.right, Vector3.up + Vector3.right };
+            foreach (Vector3 corner in viewportCorners)
             {
-                bounds.Encapsulate(cam.ViewportToWorldPoint(s));
+                bounds.Encapsulate(cam.ViewportToWorldPoint(corner));
             }
 
 

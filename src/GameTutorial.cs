@@ -42,7 +42,7 @@ public class GameTutorial : MonoBehaviour
 
     private void Start()
     {
-        DefaultObject<IGameManager>.Value.OnPlanetPassed += GenerateRandomEvents;
+        DefaultObject<IGameManager>.Value.OnPlanetPassed += PlanetPassed;
         DefaultObject<IGameManager>.Value.OnGameBegin += GameBegin;
         DefaultObject<IGameManager>.Value.OnGameClose += ClearSpawnObjects;
 
@@ -56,7 +56,7 @@ public class GameTutorial : MonoBehaviour
 
     private void OnDestroy()
     {
-        DefaultObject<IGameManager>.Value.OnPlanetPassed -= GenerateRandomEvents;
+        DefaultObject<IGameManager>.Value.OnPlanetPassed -= PlanetPassed;
         DefaultObject<IGameManager>.Value.OnGameBegin -= GameBegin;
         DefaultObject<IGameManager>.Value.OnGameClose -= ClearSpawnObjects;
 
@@ -64,7 +64,7 @@ public class GameTutorial : MonoBehaviour
         onUpdate = null;
     }
 
-    private void GenerateRandomEvents(int planetsPassed)
+    private void PlanetPassed(int planetsPassed)
     {
         TutorialStepsController(planetsPassed);
     }

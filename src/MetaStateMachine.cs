@@ -67,10 +67,10 @@ where TEventEnum : struct, System.IConvertible
       var key = new InternalDictionaryKey() { from = from, throught = throught };
       if (!this.stateDictionary.ContainsKey(key))
       {
-        var newMetaStateHandler = new InternalDictionaryValue();
-        newMetaStateHandler.to = to;
-        newMetaStateHandler.handler = new MetaStateHandler();
-        this.stateDictionary.Add(key, newMetaStateHandler);
+        var newValue = new InternalDictionaryValue();
+        newValue.to = to;
+        newValue.handler = new MetaStateHandler();
+        this.stateDictionary.Add(key, newValue);
       }
       else if (Comparer<TStateEnum>.Default.Compare(this.stateDictionary[key].to, to) != 0)
       {
@@ -88,11 +88,11 @@ where TEventEnum : struct, System.IConvertible
     var key = new InternalDictionaryKey() { from = this.CurrentState, throught = e };
     if (this.stateDictionary.ContainsKey(key))
     {
-      var _internalDictionaryValue = this.stateDictionary[key];
+      var value = this.stateDictionary[key];
       var previousState = this.CurrentState;
       // The state changes before the handler runs, so handlers already read the new CurrentState.
-      this.CurrentState = _internalDictionaryValue.to;
-      _internalDictionaryValue.handler.OnChange(previousState, e, _internalDictionaryValue.to);
+      this.CurrentState = value.to;
+      value.handler.OnChange(previousState, e, value.to);
     }
     else if (!isSilent)
     {

@@ -18,7 +18,7 @@ public class PickUpBase : UnityPoolObject
 
     public Vector2 MoveDestPos => _moveDestPosition;
 
-    protected bool _pickUp;
+    protected bool _pickedUp;
     protected bool _collecting;
     protected Transform _target;
 
@@ -101,10 +101,10 @@ public class PickUpBase : UnityPoolObject
     protected virtual void PickUp()
     {
         // Guards against a second pickup in the frames before the deactivation takes effect.
-        if (_pickUp)
+        if (_pickedUp)
             return;
 
-        _pickUp = true;
+        _pickedUp = true;
         AudioController.PlaySound(_pickUpClip, 0.05f);
 
         Deactivate(true);
@@ -168,6 +168,6 @@ public class PickUpBase : UnityPoolObject
     {
         _target = null;
         _collecting = false;
-        _pickUp = false;
+        _pickedUp = false;
     }
 }

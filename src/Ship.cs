@@ -102,9 +102,9 @@ public class Ship : MonoBehaviour
   }
 
   // Methods
-  public void Init(GalaxyBodyBase galaxyBody, bool createNewPlanet, bool activateCar)
+  public void Init(GalaxyBodyBase galaxyBody, bool createNewPlanet, bool activateShip)
   {
-    gameObject.SetActive(activateCar);
+    gameObject.SetActive(activateShip);
 
     _currGalaxyBody = galaxyBody;
     _shipState = eShipState.InOrbit;
@@ -206,7 +206,7 @@ public class Ship : MonoBehaviour
       if (GalaxyController.IsTransition) 
       {
         SetGameEnd();
-        DestroyCar();
+        DestroyShip();
       } 
       else {
         StartCoroutine(DeathRoutine());
@@ -221,14 +221,14 @@ public class Ship : MonoBehaviour
   /// to the out-of-fuel effect.
   /// </summary>
   IEnumerator DeathRoutine() {  
-    var time = 10;
+    var stepsLeft = 10;
 
     var module = _fireActive_FX.main;
-    var delta = module.startSize.constant / 10f;
+    var sizeStep = module.startSize.constant / 10f;
 
-    while(time > 0) {
-      time--;
-      module.startSize = module.startSize.constant - delta;
+    while(stepsLeft > 0) {
+      stepsLeft--;
+      module.startSize = module.startSize.constant - sizeStep;
       yield return new WaitForSeconds(0.1f);
     }
 
@@ -471,7 +471,7 @@ public class Ship : MonoBehaviour
     _isInputEnable = false;
   }
 
-  public void DestroyCar()
+  public void DestroyShip()
   {
     _isDestroying = true;
     AudioController.PlaySound(_deathClip, 0.05f);
@@ -537,7 +537,7 @@ public class Ship : MonoBehaviour
       if (_asteroidsCountCurr <= 0) {
         Instantiate(_pilot, transform.position, Quaternion.identity)
           .Init(transform.position, -transform.up * DefaultObject<GameSceneCamera>.Value.GetWidth() / 3);
-        DestroyCar();
+        DestroyShip();
       } else _asteroidsCountCurr--;  
     }
 
@@ -548,7 +548,7 @@ public class Ship : MonoBehaviour
 
     if (other.gameObject.tag == "KillerSurface")
     {
-      DestroyCar();
+      DestroyShip();
       // The pilot is parented to the surface's parent and initialised with the current body, so
       // this path expects _currGalaxyBody to be set when the surface is hit.
       Instantiate(_pilot, transform.position, Quaternion.identity, other.transform.parent)
@@ -564,7 +564,7 @@ public class Ship : MonoBehaviour
         .Init(transform.position, -transform.up * DefaultObject<GameSceneCamera>.Value.GetWidth() / 3);
       Instantiate(explosion, transform.position, Quaternion.identity);
       DefaultObject<GameSceneCamera>.Value.FocusOn(pilot.transform, false, 4);
-      DestroyCar();
+      DestroyShip();
     }
   }
 

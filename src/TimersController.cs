@@ -58,9 +58,9 @@ public class TimersController : MonoBehaviour
 
     private void CheckInternet()
     {
-        NetworkController.Instance.CheckInternetConnection(false, (isOn) =>
+        NetworkController.Instance.CheckInternetConnection(false, (isConnected) =>
         {
-            if (isOn)
+            if (isConnected)
             {
                 CheckServerTime();
             }

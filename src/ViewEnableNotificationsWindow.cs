@@ -37,8 +37,8 @@ public class ViewEnableNotificationsWindow : WindowViewBase
     {
         #if UNITY_EDITOR
         #elif UNITY_ANDROID
-        using (AndroidJavaClass curActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject currentActivity = curActivity.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
             string packageName = currentActivity.Call<string>("getPackageName");
 

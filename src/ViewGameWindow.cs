@@ -267,8 +267,8 @@ public class ViewGameWindow : WindowViewBase
 			s.GetComponent<Star>().DeactivateColliders();
 			s.up = DefaultObject<GameSceneCamera>.Value.LookatEnd - DefaultObject<GameSceneCamera>.Value.LookatStart;
 			
-			var r = new Vector2(Random.Range(0.1f, 0.9f), Random.Range(0.4f, 0.9f));
-            var toPos = (Vector2)DefaultObject<GameSceneCamera>.Value.Camera.ViewportToWorldPoint(r);
+			var viewportPos = new Vector2(Random.Range(0.1f, 0.9f), Random.Range(0.4f, 0.9f));
+            var toPos = (Vector2)DefaultObject<GameSceneCamera>.Value.Camera.ViewportToWorldPoint(viewportPos);
 			
 			// The jump power is anywhere from -1.5 to 1.5, so the stars arc to either side.
 			s.DOJump(toPos, 1.5f * Random.Range(-1f, 1f), 1, 1f)

@@ -43,7 +43,7 @@ public class ViewMainMenuWindow : WindowViewBase {
     [SerializeField] private AudioClip _starPickUpClip;
     
     private eShipName _currShipSkin;
-    private int _currShipId;
+    private int _currSkinIndex;
     
     private ShipSkin _shipSkin;
 
@@ -168,7 +168,7 @@ public class ViewMainMenuWindow : WindowViewBase {
     }
 
     /// <summary>
-    /// Every skin in SkinsOrder is instantiated once and hidden; _currShipId becomes the profile
+    /// Every skin in SkinsOrder is instantiated once and hidden; _currSkinIndex becomes the profile
     /// ship's position in that order, or stays 0 if the ship is not listed.
     /// </summary>
     private void InitSkins() {
@@ -178,7 +178,7 @@ public class ViewMainMenuWindow : WindowViewBase {
             _skins.Add(shipName, Instantiate(ResourcesHolder.GetShipsProperties().GetSkinProperty(shipName).ShipSkinPrefab, _rocketPanel));
             _skins[shipName].gameObject.SetActive(false);
             if(shipName == PlayerProfile.ShipName) {
-                _currShipId = index;
+                _currSkinIndex = index;
             }
             index++;
         }
@@ -209,14 +209,14 @@ public class ViewMainMenuWindow : WindowViewBase {
     /// animation.
     /// </summary>
     private void ChangeSkin(int value) {
-        if(_currShipId + value >= _skins.Count 
-           || _currShipId + value < 0) return;
+        if(_currSkinIndex + value >= _skins.Count 
+           || _currSkinIndex + value < 0) return;
         
         AudioController.PlaySound(_swipeSkinsClip);
         
-        _currShipId += value;
+        _currSkinIndex += value;
         
-        _currShipSkin = ResourcesHolder.GetShipsProperties().SkinsOrder[_currShipId];
+        _currShipSkin = ResourcesHolder.GetShipsProperties().SkinsOrder[_currSkinIndex];
         
         _shipSkin.Deactivate();
 
@@ -254,8 +254,8 @@ public class ViewMainMenuWindow : WindowViewBase {
     }
 
     private void CheckSkinBtnsStatus() {
-        _prevSkinBtn.interactable = _currShipId != 0;
-        _nextSkinBtn.interactable = _currShipId + 1 < _skins.Count;
+        _prevSkinBtn.interactable = _currSkinIndex != 0;
+        _nextSkinBtn.interactable = _currSkinIndex + 1 < _skins.Count;
     }
     
     private void Update() {
