@@ -86,7 +86,7 @@ public class AsteroidField : MonoBehaviour
         // mains in total.
         for (var i = 0; i < 4; i++)
         {
-            var mainAsteroid = ResourcesHolder.GetGameItem("Asteroid", (Vector3)GetMainAsteroidPosition(i),
+            var mainAsteroid = ResourcesHolder.GetGameItem("Asteroid", GetMainAsteroidPosition(i),
                 DefaultObject<GameSceneCamera>.Value.GetRotation(), transform);
             for (var j = 0; j < 10 + 2 * i; j++)
             {
@@ -98,9 +98,9 @@ public class AsteroidField : MonoBehaviour
         }
 
         // Indices 4 and 5 are lone main asteroids without a cluster around them.
-        ResourcesHolder.GetGameItem("Asteroid", (Vector3)GetMainAsteroidPosition(4),
+        ResourcesHolder.GetGameItem("Asteroid", GetMainAsteroidPosition(4),
             DefaultObject<GameSceneCamera>.Value.GetRotation(), transform);
-        ResourcesHolder.GetGameItem("Asteroid", (Vector3)GetMainAsteroidPosition(5),
+        ResourcesHolder.GetGameItem("Asteroid", GetMainAsteroidPosition(5),
             DefaultObject<GameSceneCamera>.Value.GetRotation(), transform);
     }
 

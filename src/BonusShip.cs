@@ -268,7 +268,7 @@ public class BonusShip : MonoBehaviour
     private void CollectBonusShip()
     {
         AudioController.PlaySound(_deathClip, 0.05f);
-        OnBonusShipCollected((Vector2)transform.position);
+        OnBonusShipCollected(transform.position);
     }
 
     private void DestroyShip()
@@ -288,8 +288,8 @@ public class BonusShip : MonoBehaviour
 
             var dir1 = (_currGalaxyBody.transform.position.ToVector2() - this.transform.position.ToVector2()).Rotate(angle);
             var dir2 = (_currGalaxyBody.transform.position.ToVector2() - this.transform.position.ToVector2()).Rotate(-angle);
-            var signedAngle1 = Vector2.SignedAngle((Vector2)this.transform.up, dir1);
-            var signedAngle2 = Vector2.SignedAngle((Vector2)this.transform.up, dir2);
+            var signedAngle1 = Vector2.SignedAngle(this.transform.up, dir1);
+            var signedAngle2 = Vector2.SignedAngle(this.transform.up, dir2);
 
             // If the heading is within the cone around CenterOrbit, velocity is turned towards the
             // nearer cone edge so the ship enters a tangent path.

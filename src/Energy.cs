@@ -69,7 +69,7 @@ public class Energy : PickUpBase
 
     protected override void PickUp()
     {
-        OnCollect((Vector2)transform.position, transform.rotation);
+        OnCollect(transform.position, transform.rotation);
 
         base.PickUp();
     }

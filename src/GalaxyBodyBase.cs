@@ -87,8 +87,7 @@ public class GalaxyBodyBase : UnityPoolObject
         set
         {
             // The indicator is scaled to the diameter, so a radius of 3 gives a scale of 6.
-            Vector3 s = Vector3.one * value * 2;
-            _fieldIndicator.localScale = s;
+            _fieldIndicator.localScale = Vector3.one * value * 2;
             _fieldCollider.radius = value;
         }
     }

@@ -74,21 +74,16 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
         // the ship's path.
         leftPoint = Vector3.Dot(orbitCheckVector, DefaultObject<Ship>.Value.GetComponent<Rigidbody2D>().velocity) > 0 ? firstBodyRightPoint : firstBodyLeftPoint;
         Vector3 rightPoint;
-        var lastFirstBodyPos = _galaxyBodies[0].transform.position;
-        var lastLastBodyPos = _galaxyBodies[last].transform.position;
-        var lastPlaneBothBodies = new Plane(lastLastBodyPos - lastFirstBodyPos, lastFirstBodyPos);
         var lastBodyRadiusSum =  (_galaxyBodies[last].GravityRadius - _galaxyBodies[last].BodyColliderActualSize) * 0.5f + _galaxyBodies[last].BodyColliderActualSize;
-        var lastBodyLeftPoint = lastLastBodyPos + Vector3.Cross(lastPlaneBothBodies.normal, Vector3.forward).normalized * lastBodyRadiusSum;
-        var lastBodyRightPoint = lastLastBodyPos - Vector3.Cross(lastPlaneBothBodies.normal, Vector3.forward).normalized * lastBodyRadiusSum;
+        var lastBodyLeftPoint = lastBodyPos + Vector3.Cross(planeBothBodies.normal, Vector3.forward).normalized * lastBodyRadiusSum;
+        var lastBodyRightPoint = lastBodyPos - Vector3.Cross(planeBothBodies.normal, Vector3.forward).normalized * lastBodyRadiusSum;
 
-        var lastCenterPoint = DefaultObject<Ship>.Value.transform.position;
-        var lastOrbitCheckPlane = new Plane(lastLastBodyPos - lastCenterPoint, lastCenterPoint);
+        var lastOrbitCheckPlane = new Plane(lastBodyPos - centerPoint, centerPoint);
         var lastOrbitCheckVector = Vector3.Cross(Vector3.forward, lastOrbitCheckPlane.normal);
         rightPoint = Vector3.Dot(lastOrbitCheckVector, DefaultObject<Ship>.Value.GetComponent<Rigidbody2D>().velocity) > 0 ? lastBodyRightPoint : lastBodyLeftPoint;
 
         // The midpoint of the two side points lies between the two bodies, outside both orbits.
-        var outsideOrbitPos = Vector3.Lerp(leftPoint, rightPoint, 0.5f);
-        return outsideOrbitPos;
+        return Vector3.Lerp(leftPoint, rightPoint, 0.5f);
     }    
 
     /// <summary>
@@ -237,10 +232,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
         for (int i = xStart; i < xEnd; i++) {
             for (int j = yStart; j < yEnd; j++) {
                 var wPos = _camera.ViewportToWorldPoint(new Vector3(i / 50f ,j / 50f));
-                if (new[] {clipPlaneLeft, clipPlaneRight, clipPlaneUpper, clipPlaneBot}.All(u => {
-                    var distanceToPoint = u.GetDistanceToPoint(wPos);
-                    return distanceToPoint > radius;
-                })) {
+                if (new[] {clipPlaneLeft, clipPlaneRight, clipPlaneUpper, clipPlaneBot}.All(u => u.GetDistanceToPoint(wPos) > radius)) {
                     res.Add(wPos);
                     onEach?.Invoke(i, j, wPos);
                 }
@@ -430,7 +422,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
             lastPlanetsCentre += v.transform.position;
         }
 
-        lastPlanetsCentre /= (float) _galaxyBodies.Count;
+        lastPlanetsCentre /= _galaxyBodies.Count;
     }
 
     private void SpawnBonusShip() {

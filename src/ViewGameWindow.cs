@@ -216,8 +216,6 @@ public class ViewGameWindow : WindowViewBase
 		// otherwise. Each star steps by 90/15 = 6 degrees in the direction of travel.
 		var angle = direction < 0 ? 45 : 315;
 		var angleDelta = 90f / stars.Count;
-		var d = (screenHalfWidth - galaxyBody.GravityRadius) / 3;
-		var r = galaxyBody.GravityRadius + 1.5f * d;
 		stars.ForEach((s) =>
 		{
 			s.GetComponent<Star>().enabled = false;
@@ -313,7 +311,7 @@ public class ViewGameWindow : WindowViewBase
 		_energyBar.fillAmount = (float)count / maxCount;
 		// The flash turns on below 3 fuel units. Only a pickup (IncreaseEnergy) or a re-enable
 		// turns it off again.
-		if ((float)count < 3)
+		if (count < 3)
 		{
 			OutOfEnergyAnim();
 		}
