@@ -58,7 +58,7 @@ public class Galaxy : MonoBehaviour
         _localPosStart = transform.localPosition;
         // The end position lies twice the camera target's local y below the start; the background
         // moves at twice the camera's speed.
-        _localPosEnd = _localPosStart - Vector3.up * (DefaultObject<GameSceneCamera>.Value.TargetLocalCameraPos.y) * 2;
+        _localPosEnd = _localPosStart - Vector3.up * DefaultObject<GameSceneCamera>.Value.TargetLocalCameraPos.y * 2;
         GameSceneCamera.OnLocalMovement += ChangeLocalPosition;
     }
 
@@ -71,7 +71,7 @@ public class Galaxy : MonoBehaviour
             return;
         }
 
-        transform.localPosition = _localPosStart - Vector3.up * (pos.y) * 2;
+        transform.localPosition = _localPosStart - Vector3.up * pos.y * 2;
 
         // Only a galaxy starting above the origin is the old one: once it scrolls below 0.1 it
         // snaps to the origin, keeping its z, and signals its removal.

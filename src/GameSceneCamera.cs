@@ -53,7 +53,6 @@ public class GameSceneCamera : MonoBehaviour {
     }
 
     void Start() {
-        startPos = transform.parent.position;
         TargetPos = transform.parent.position;
         LookatStart = transform.parent.position;
         LookatEnd = transform.parent.position + transform.up;
@@ -299,7 +298,6 @@ public class GameSceneCamera : MonoBehaviour {
 
         localMovementComplete = false;
 
-        startPos = transform.parent.position;
         TargetPos = transform.parent.position;
         LookatStart = transform.parent.position;
         LookatEnd = transform.parent.position + transform.up;

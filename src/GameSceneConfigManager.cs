@@ -266,7 +266,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
         // dragging the camera along, then reattaches it.
         var pivot = _camera.transform.parent;
         _camera.transform.parent = null;
-        pivot.transform.position = _camera.transform.position;
+        pivot.position = _camera.transform.position;
         _camera.transform.parent = pivot;
         var targetPos = Vector3.zero;
         {
@@ -302,7 +302,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
 
         var config = new ConfigDataContext();
         config.suitablePositions = new List<Vector3>();
-        config.radius = (generatedGravityRadius) + 0.15f;
+        config.radius = generatedGravityRadius + 0.15f;
         {
             targetPos = _camera.WorldToViewportPoint(_galaxyBodies[0].transform.position + _camera.transform.up * (_galaxyBodies[0].GravityRadius + 0.15f));
             config.usedPosition = GetNextPlanetSpawnPoint(config.radius, targetPos);
@@ -366,7 +366,7 @@ public class GameSceneConfigManager : MonoBehaviour, IGameSceneConfig {
             !energySpawned) {
             var cdInner = new ConfigDataContext();
             cdInner.suitablePositions = new List<Vector3>();
-            cdInner.radius = (generatedGravityRadius) + 0.15f;
+            cdInner.radius = generatedGravityRadius + 0.15f;
             Vector3 posibleFirstPlanetPositionForFork = ReplacePlanetForFork(generatedGravityRadius);
             
             SplitGridForRadius(cdInner.radius, 0, 50, 0, 50, (x, y, wPos) => {

@@ -57,7 +57,7 @@ public class Pilot : MonoBehaviour
             _destPos = _destPos.Rotate(_dir * 0.5f);
             transform.localPosition = Vector2.Lerp(transform.localPosition, _destPos, 0.25f * Time.deltaTime);
 
-            transform.Rotate(0, 0, -1 * _dir * 0.75f);
+            transform.Rotate(0, 0, -_dir * 0.75f);
         }
         else
         {

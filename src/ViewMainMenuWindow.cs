@@ -226,7 +226,7 @@ public class ViewMainMenuWindow : WindowViewBase {
 
         // Turning 90 degrees edge-on hides the swap; SetNewSkin then turns the new skin back to
         // zero from that angle.
-        _rocketNozzle.transform.DORotate(90f * value * Vector3.up, .25f);
+        _rocketNozzle.DORotate(90f * value * Vector3.up, .25f);
         _shipSkin.transform   .DORotate(90f * value * Vector3.up, .25f).OnComplete(SetNewSkin);
         
         CheckSkinBtnsStatus();

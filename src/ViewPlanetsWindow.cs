@@ -71,7 +71,7 @@ public class ViewPlanetsWindow : WindowViewBase {
 
     private void CreateGalaxy(int galaxyIndex) {
         // Planets go under the holder prefab's first child, so the prefab must have one.
-        CreatePlanetsInGalaxy(Instantiate(_galaxyPlanetsHolderPrefab, _planetsScroll.content).transform.GetChild(0), galaxyIndex);
+        CreatePlanetsInGalaxy(Instantiate(_galaxyPlanetsHolderPrefab, _planetsScroll.content).GetChild(0), galaxyIndex);
     }
 
     private void CreatePlanetsInGalaxy(Transform parent, int galaxyIndex) {

@@ -34,8 +34,6 @@ public class ViewUserNameWindow : WindowViewBase {
     /// Returns every character unchanged; spaces are collapsed afterwards in OnEditName.
     /// </summary>
     private char OnValidateName(string str, int pos, char validateChar) {
-        if(validateChar == ' ' ) return ' ';
-
         return validateChar;
     }
 
@@ -59,7 +57,7 @@ public class ViewUserNameWindow : WindowViewBase {
         
         // Previous name is kept to tell a first-time save from a rename.
         string playerName = PlayerProfile.UserName;
-        PlayerProfile.UserName = _playerNameInput.text.TrimStart(' ').TrimEnd(' ');
+        PlayerProfile.UserName = _playerNameInput.text.Trim(' ');
         
         // On a first name the best score is sent; if online, Settings and Main Menu are closed
         // when shown and the leaderboard opens.

@@ -20,7 +20,7 @@ namespace Shapes2D {
                 if(time - lastClick < .3f) {
                     zoomed = !zoomed;
 
-                    if(zoomed == true) {
+                    if(zoomed) {
                         Camera.main.orthographicSize = 1;
                     }
                     else {
