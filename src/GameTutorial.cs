@@ -94,7 +94,7 @@ public class GameTutorial : MonoBehaviour
     /// </summary>
     private void TutorialStepsController(int tutorialIndex)
     {
-        if (PlayerProfile.TutorialPassed == false)
+        if (!PlayerProfile.TutorialPassed)
         {
             PlayerProfile.FirstPlayed = true;
 
@@ -109,7 +109,7 @@ public class GameTutorial : MonoBehaviour
                     // Converts the fullOrbit-to-distance ratio from radians to degrees, so a ratio
                     // of 1 gives about 57.3 degrees; step 1 uses the negative of this to aim the
                     // other way.
-                    _targetAngle = 360 / (2 * Mathf.PI)
+                    _targetAngle = Mathf.Rad2Deg
                                    * (fullOrbit / Vector2.Distance(DefaultObject<Ship>.Value.transform.position,
                                              DefaultObject<IGameSceneConfig>.Value.GetLastGalaxyBody().transform
                                                  .position));
@@ -136,7 +136,7 @@ public class GameTutorial : MonoBehaviour
                     break;
                 case 1:
                     StatisticsEventsController.SendGameAnalitics("TutorialFirstStep");
-                    _targetAngle = -360 / (2 * Mathf.PI)
+                    _targetAngle = -Mathf.Rad2Deg
                                    * (fullOrbit / Vector2.Distance(DefaultObject<Ship>.Value.transform.position,
                                              DefaultObject<IGameSceneConfig>.Value.GetLastGalaxyBody().transform
                                                  .position));
@@ -208,7 +208,7 @@ public class GameTutorial : MonoBehaviour
                     Time.timeScale = 0f;
                     StartCoroutine(InputTimeshift());
                 }
-                else if (_blockInput == false)
+                else if (!_blockInput)
                 {
                     if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Space))
                     {
@@ -249,7 +249,7 @@ public class GameTutorial : MonoBehaviour
 
     private void SpawnShipGhost()
     {
-        if (_shipGhost == false)
+        if (!_shipGhost)
             _shipGhost = ResourcesHolder.GetGameItem("Tutorial/RocketGhost",
                 DefaultObject<Ship>.Value.transform.position.ToVector2(),
                 DefaultObject<Ship>.Value.transform.rotation, transform);
@@ -257,7 +257,7 @@ public class GameTutorial : MonoBehaviour
 
     private void SpawnArrows(int step)
     {
-        if (_arrows == false)
+        if (!_arrows)
             _arrows = ResourcesHolder.GetGameItem($"Tutorial/TutorialArrows_{step}",
                 DefaultObject<Ship>.Value.transform.position.ToVector2(),
                 DefaultObject<Ship>.Value.transform.rotation, transform);
