@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>DESIGN jobs 1 Start, 2 Agreement, 3 Play, 4 Fly, 6 Lose window, 8 Try again / Main menu, 20 Tutorial.</summary>
+/// <summary>Start, agreement, play, fly, the lose window, try again / main menu and the tutorial.</summary>
 public class CoreJobsTests
 {
     /// <summary>Offline, OK closes the No Internet For Collect Bonus window over the menu first. Released a quarter orbit after the start, the ship leaves the screen sideways; the run ends in the asteroid field.</summary>

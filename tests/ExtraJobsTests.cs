@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>DESIGN jobs 17 (planets window), 22 (statistics), 23 (music and sounds), 24 (enable notifications), 25 (extras).</summary>
+/// <summary>The planets window, statistics, music and sounds, enable notifications and the extras.</summary>
 public class ExtraJobsTests
 {
     /// <summary>A data folder of a player who accepted the agreement and played before, plus these PlayerPrefs.</summary>

@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 9 Skins, 10 Store, 14 Settings, 15 User name, 18 Save progress, played through the player.</summary>
+/// <summary>Skins, store, settings, user name and save progress, played through the player.</summary>
 public class MenuJobsTests
 {
     /// <summary>A data folder past the first launch (agreement shown, tutorial passed unless said).</summary>

@@ -6,7 +6,7 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 11, 12, 13, 16, 21: bonuses, leaderboard and timers, against the server stand-in.</summary>
+/// <summary>Bonuses, leaderboard and timers, against the server stand-in.</summary>
 public class OnlineJobsTests
 {
     static string Day(double days) => DateTime.UtcNow.AddDays(days).ToBinary().ToString();
